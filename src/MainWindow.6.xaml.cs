@@ -1,0 +1,654 @@
+/*
+ * Declares a field for each control that the window's code must reach later, grouped by tab: title
+ * bar, season, players, training, match, tests, statistics and about. CreateLayoutElements creates
+ * every control with new and then subscribes its events to handlers of this class. This links each
+ * user action to the rest of the window's logic. Several controls share one handler, which
+ * receives the control that raised the event as its sender. Every field stays null until
+ * CreateLayoutElements has run, so it must run before any code reads these fields or expects their
+ * events.
+ */
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace FootballBoardV1
+{
+    public partial class MainWindow : Window
+    {
+        // Title bar
+        private Button btnInfoTab;
+        private Border infoTabBorder;
+        /// <summary>
+        /// btnMaximize is a field, but the minimize and close buttons are locals inside
+        /// CreateLayoutElements. It is therefore the only window-control button that other members
+        /// can reach after construction.
+        /// </summary>
+        private Button btnMaximize;
+        private TabControl MainTabControl;
+
+        // Season
+        private Border bdSeasonStatus;
+        private TextBlock txtSeasonStatus;
+        private TextBox txtSeasonTeamName;
+        private TextBox txtSeasonName;
+        private DatePicker dpSeasonStart;
+        private DatePicker dpSeasonEnd;
+        /// <summary>
+        /// The five target boxes are plain TextBoxes, so the season goals arrive as strings. Code
+        /// that reads them must parse them and handle blank or non-numeric input.
+        /// </summary>
+        private TextBox txtTargetMatches;
+        private TextBox txtTargetPoints;
+        private TextBox txtTargetGoalsFor;
+        private TextBox txtTargetGoalsAgainst;
+        private TextBox txtTargetCleanSheets;
+        private Button btnSaveSeason;
+        private Button btnStartSeason;
+        private Button btnFinishSeason;
+        private Button btnNewSeason;
+        /// <summary>
+        /// Each tracked goal uses three controls in this order: a text block for the figures, a
+        /// ProgressBar and a text block for the percentage. Points, goals for, goals against and
+        /// clean sheets all repeat this triple, so a new goal needs three fields and three
+        /// constructions.
+        /// </summary>
+        private TextBlock txtProgressPoints;
+        /// <summary>
+        /// Minimum and Maximum are not set here, so each bar keeps the ProgressBar default range of
+        /// 0 to 100. A percentage can go straight into Value, for example 30 of 60 points gives 50.
+        /// RangeBase coerces anything above 100 down to 100.
+        /// </summary>
+        private ProgressBar pbPoints;
+        private TextBlock txtProgressPointsPct;
+        private TextBlock txtProgressGoalsFor;
+        private ProgressBar pbGoalsFor;
+        private TextBlock txtProgressGoalsForPct;
+        private TextBlock txtProgressGoalsAgainst;
+        private ProgressBar pbGoalsAgainst;
+        private TextBlock txtProgressGoalsAgainstPct;
+        private TextBlock txtProgressCS;
+        private ProgressBar pbCS;
+        private TextBlock txtProgressCSPct;
+        private ListView lstPlayerTargets;
+
+        // Players
+        private TextBox txtSearchPlayer;
+        private ListBox lstPlayers;
+        private Button btnAddPlayer;
+        /// <summary>
+        /// The detail fields below are TextBlocks, not TextBoxes, so the detail view only shows
+        /// data and the user cannot type into it.
+        /// </summary>
+        private Border brdPlayerDetails;
+        private TextBlock txtDetFullName;
+        private TextBlock txtDetNickname;
+        private TextBlock txtDetNumber;
+        private TextBlock txtDetPosition;
+        private TextBlock txtDetStatus;
+        private TextBlock txtDetFoot;
+        private TextBlock txtDetAge;
+        private TextBlock txtDetHeight;
+        private TextBlock txtDetWeight;
+        private TextBlock txtDetPhysDate;
+        private TextBlock txtDetPhone;
+        private TextBlock txtDetEmail;
+        private TextBlock txtDetParent;
+        private Button btnEditPlayer;
+        private Button btnDeletePlayer;
+
+        // Training
+        private TextBox txtTrainingDate;
+        /// <summary>
+        /// The training date above is a TextBox, not a DatePicker like the season dates. The date
+        /// and this duration therefore reach code as raw strings that must be parsed.
+        /// </summary>
+        private TextBox txtTrainingDuration;
+        private ComboBox cmbTrainingType;
+        private TextBox txtTrainingLocation;
+        private Button btnSelectAll;
+        private Button btnSelectNone;
+        /// <summary>
+        /// lstExpectedPlayers is the list that btnSelectAll and btnSelectNone act on. Its selection
+        /// is changed only through those handlers and direct clicks, because no selection event is
+        /// subscribed for it.
+        /// </summary>
+        private ListBox lstExpectedPlayers;
+        private Button btnNewTraining;
+        private Button btnLoadSession;
+        private Button btnExportPDF;
+        private Button btnPostTraining;
+        /// <summary>
+        /// The session plan has four phases, each with the same three controls: a duration box, a
+        /// description box and an ItemsControl for its exercises. ItemsControl has no selection, so
+        /// these exercise lists only hold and show items.
+        /// </summary>
+        private TextBox txtWarmUpDuration;
+        private TextBox txtWarmUpDesc;
+        private ItemsControl lstWarmUpExercises;
+        private TextBox txtPrepDuration;
+        private TextBox txtPrepDesc;
+        private ItemsControl lstPrepExercises;
+        private TextBox txtMainDuration;
+        private TextBox txtMainDesc;
+        private ItemsControl lstMainExercises;
+        private TextBox txtCoolDuration;
+        private TextBox txtCoolDesc;
+        private ItemsControl lstCoolExercises;
+        private Button btnGoToMatch;
+
+        // Match
+        private Grid panelResetExport;
+        private Button btnResetLineup;
+        private Button btnExportLineupPdf;
+        private Button btnLoadMatchPlayers;
+        private TextBox txtMatchOpponent;
+        private RadioButton rdo6;
+        private RadioButton rdo7;
+        private RadioButton rdo8;
+        private RadioButton rdo9;
+        private RadioButton rdo10;
+        private RadioButton rdo11;
+        private ComboBox cmbMatchFormation;
+        private RadioButton rdoStandardSubs;
+        private RadioButton rdoMultiSubs;
+        private ComboBox cmbMatchType;
+        private TextBox txtCustomEvent1;
+        private TextBox txtCustomEvent2;
+        private TextBox txtCustomEvent3;
+        private TextBox txtCustomEvent4;
+        private TextBox txtCoachEmail;
+        /// <summary>
+        /// Three badge and label pairs, declared in the same order as the three step buttons that
+        /// follow.
+        /// </summary>
+        private Border stepBadge1;
+        private TextBlock stepLabel1;
+        private Border stepBadge2;
+        private TextBlock stepLabel2;
+        private Border stepBadge3;
+        private TextBlock stepLabel3;
+        private Button btnStepAbsent;
+        private Button btnStepBench;
+        private Button btnStepAssign;
+        private TextBlock txtStepHint;
+        private ListBox lstMatchPlayers;
+        /// <summary>
+        /// A Canvas places its children at absolute coordinates and does not rearrange them when
+        /// resized. The SizeChanged subscription in CreateLayoutElements is the point where the
+        /// pitch content can follow the new size.
+        /// </summary>
+        private Canvas PrepPitchCanvas;
+        private TextBlock lblLineupCount;
+        private TextBlock lblBenchCount;
+        /// <summary>
+        /// The bench and absent strips are ItemsControls, so, like the exercise lists, they show
+        /// players without offering a selection.
+        /// </summary>
+        private ItemsControl lstBenchStrip;
+        private TextBlock lblBenchNames;
+        private TextBlock lblAbsentCount;
+        private ItemsControl lstAbsentStrip;
+        private ListBox lstStartingLineup;
+
+        // Tests
+        private ComboBox cmbTestPlayer;
+        private ComboBox cmbTestType;
+        private TextBox txtTestCustomName;
+        private TextBox txtTestUnit;
+        /// <summary>
+        /// IsChecked on a CheckBox is a nullable bool, so code must treat null as a separate state
+        /// and compare with true rather than cast it.
+        /// </summary>
+        private CheckBox chkLowerIsBetter;
+        /// <summary>
+        /// SelectedDate on a DatePicker is null until a date is picked, so reading code must handle
+        /// that case before it records a result.
+        /// </summary>
+        private DatePicker dpTestDate;
+        private TextBox txtTestValue;
+        private TextBox txtTestNotes;
+        private Button btnAddTestResult;
+        private ListBox lstPlayerTests;
+        private TextBlock txtTestHeader;
+        private TextBlock txtTestSubHeader;
+        private TextBlock txtTestBest;
+        private TextBlock txtTestLatest;
+        private TextBlock txtTestTrend;
+        /// <summary>
+        /// canvasTestChart is drawn in absolute coordinates like the pitch canvas, so its content
+        /// depends on the size it has at drawing time.
+        /// </summary>
+        private Canvas canvasTestChart;
+        private ListView lstTestHistory;
+        private TextBox txtAnthroHeight;
+        private TextBox txtAnthroWeight;
+        private TextBox txtAnthroNotes;
+        private ListView lstAnthroHistory;
+
+        // Statistics
+        private TextBlock txtStatsTeamName;
+        /// <summary>
+        /// The three category buttons map to the three stat panels declared below:
+        /// panelStatMatches, panelStatTraining and panelStatTests.
+        /// </summary>
+        private Button btnStatMatches;
+        private Button btnStatTraining;
+        private Button btnStatTests;
+        private ComboBox cmbStatSeason;
+        private ComboBox cmbStatPlayer;
+        private Grid panelStatMatches;
+        private TextBlock txtStatMatchesPlayed;
+        private TextBlock txtStatWins;
+        private TextBlock txtStatDraws;
+        private TextBlock txtStatLosses;
+        private TextBlock txtStatGoalsFor;
+        private TextBlock txtStatGoalsAgainst;
+        private TextBlock txtStatGoalDiff;
+        private TextBlock txtStatCleanSheets;
+        private TextBlock txtStatLeague;
+        private TextBlock txtStatCup;
+        private TextBlock txtStatFriendly;
+        private Button btnSortGoals;
+        private Button btnSortAssists;
+        private Button btnSortKeyPasses;
+        private ListView lstStatTopScorers;
+        private Button btnSortDiscDefault;
+        private Button btnSortDiscYellow;
+        private Button btnSortDiscRed;
+        private ListView lstStatCards;
+        private Border panelShotMap;
+        /// <summary>
+        /// The four zone canvases share one SizeChanged handler, and each raises it on its own. A
+        /// window resize that changes all four sizes gives four separate calls, each with a
+        /// different sender.
+        /// </summary>
+        private Canvas zonePitchGoals;
+        private Canvas zonePitchChances;
+        private Canvas zonePitchAssists;
+        private Canvas zonePitchKeyPasses;
+        private ListView lstStatMatchLog;
+        private Grid panelStatTraining;
+        private TextBlock txtStatSessions;
+        private TextBlock txtStatAvgAttend;
+        private TextBlock txtStatAvgRating;
+        private ListView lstStatAttendance;
+        private ListView lstStatSessionLog;
+        private Grid panelStatTests;
+        private ComboBox cmbStatTestType;
+        private TextBlock txtStatTestLeaderHeader;
+        private ListView lstStatTestLeader;
+
+        // About
+        private TextBlock txtAboutVersion;
+        private Button btnReportBug;
+        private Button btnSuggestions;
+        private Button btnProducts;
+
+        /// <summary>
+        /// Each control is assigned to its field or local before its event is subscribed.
+        /// Subscribing through a field that is still null would throw a NullReferenceException. A
+        /// second call would create new controls and repoint the fields, and the earlier controls
+        /// would keep their own subscriptions.
+        /// </summary>
+        private void CreateLayoutElements()
+        {
+            // Title bar
+            var titleBar = new Border();
+            // titleBar, btnMinimize and btnClose are locals. After this method returns, handlers
+            // can reach them only through their sender argument.
+            titleBar.MouseLeftButtonDown += TitleBar_MouseLeftButtonDown;
+            btnInfoTab = new Button();
+            btnInfoTab.Click += BtnInfoTab_Click;
+            infoTabBorder = new Border();
+            var btnMinimize = new Button();
+            btnMinimize.Click += BtnMinimize_Click;
+            btnMaximize = new Button();
+            btnMaximize.Click += BtnMaximize_Click;
+            var btnClose = new Button();
+            btnClose.Click += BtnClose_Click;
+            MainTabControl = new TabControl();
+
+            // Season
+            bdSeasonStatus = new Border();
+            txtSeasonStatus = new TextBlock();
+            txtSeasonTeamName = new TextBox();
+            txtSeasonName = new TextBox();
+            dpSeasonStart = new DatePicker();
+            dpSeasonEnd = new DatePicker();
+            txtTargetMatches = new TextBox();
+            txtTargetPoints = new TextBox();
+            txtTargetGoalsFor = new TextBox();
+            txtTargetGoalsAgainst = new TextBox();
+            txtTargetCleanSheets = new TextBox();
+            btnSaveSeason = new Button();
+            btnSaveSeason.Click += btnSaveSeason_Click;
+            btnStartSeason = new Button();
+            btnStartSeason.Click += btnStartSeason_Click;
+            btnFinishSeason = new Button();
+            btnFinishSeason.Click += btnFinishSeason_Click;
+            btnNewSeason = new Button();
+            btnNewSeason.Click += btnNewSeason_Click;
+            txtProgressPoints = new TextBlock();
+            pbPoints = new ProgressBar();
+            txtProgressPointsPct = new TextBlock();
+            txtProgressGoalsFor = new TextBlock();
+            pbGoalsFor = new ProgressBar();
+            txtProgressGoalsForPct = new TextBlock();
+            txtProgressGoalsAgainst = new TextBlock();
+            pbGoalsAgainst = new ProgressBar();
+            txtProgressGoalsAgainstPct = new TextBlock();
+            txtProgressCS = new TextBlock();
+            pbCS = new ProgressBar();
+            txtProgressCSPct = new TextBlock();
+            lstPlayerTargets = new ListView();
+            // MouseDoubleClick on a ListView fires for a double click anywhere in the control,
+            // including empty space below the rows. The handler may therefore find no item under
+            // the cursor.
+            lstPlayerTargets.MouseDoubleClick += LstPlayerTargets_MouseDoubleClick;
+
+            // Players
+            txtSearchPlayer = new TextBox();
+            // TextChanged fires on every edit, whether typed or set in code. Typing a five-letter
+            // name runs the handler five times, and clearing the box runs it again.
+            txtSearchPlayer.TextChanged += txtSearchPlayer_TextChanged;
+            lstPlayers = new ListBox();
+            // On a double click, the first click already selects the row. SelectionChanged has
+            // therefore run before MouseDoubleClick fires, and the handler can rely on the
+            // selection being current.
+            lstPlayers.SelectionChanged += lstPlayers_SelectionChanged;
+            lstPlayers.MouseDoubleClick += lstPlayers_MouseDoubleClick;
+            btnAddPlayer = new Button();
+            btnAddPlayer.Click += btnAddPlayer_Click;
+            brdPlayerDetails = new Border();
+            txtDetFullName = new TextBlock();
+            txtDetNickname = new TextBlock();
+            txtDetNumber = new TextBlock();
+            txtDetPosition = new TextBlock();
+            txtDetStatus = new TextBlock();
+            txtDetFoot = new TextBlock();
+            txtDetAge = new TextBlock();
+            txtDetHeight = new TextBlock();
+            txtDetWeight = new TextBlock();
+            txtDetPhysDate = new TextBlock();
+            txtDetPhone = new TextBlock();
+            txtDetEmail = new TextBlock();
+            txtDetParent = new TextBlock();
+            btnEditPlayer = new Button();
+            btnEditPlayer.Click += btnEditPlayer_Click;
+            btnDeletePlayer = new Button();
+            btnDeletePlayer.Click += btnDeletePlayer_Click;
+
+            // Training
+            txtTrainingDate = new TextBox();
+            txtTrainingDuration = new TextBox();
+            cmbTrainingType = new ComboBox();
+            txtTrainingLocation = new TextBox();
+            btnSelectAll = new Button();
+            btnSelectAll.Click += btnSelectAll_Click;
+            btnSelectNone = new Button();
+            btnSelectNone.Click += btnSelectNone_Click;
+            lstExpectedPlayers = new ListBox();
+            btnNewTraining = new Button();
+            btnNewTraining.Click += btnNewTraining_Click;
+            btnLoadSession = new Button();
+            btnLoadSession.Click += btnLoadSession_Click;
+            btnExportPDF = new Button();
+            btnExportPDF.Click += btnExportPDF_Click;
+            btnPostTraining = new Button();
+            btnPostTraining.Click += btnPostTraining_Click;
+
+            txtWarmUpDuration = new TextBox();
+            var btnAddWarmUpExercise = new Button();
+            // All four phases share btnAddExercise_Click, and all four library buttons share
+            // btnLoadFromLibrary_Click. These buttons are locals with no other distinguishing data
+            // set here, so only the sender differs between the four calls.
+            btnAddWarmUpExercise.Click += btnAddExercise_Click;
+            var btnLoadWarmUpFromLibrary = new Button();
+            btnLoadWarmUpFromLibrary.Click += btnLoadFromLibrary_Click;
+            txtWarmUpDesc = new TextBox();
+            lstWarmUpExercises = new ItemsControl();
+
+            txtPrepDuration = new TextBox();
+            var btnAddPrepExercise = new Button();
+            btnAddPrepExercise.Click += btnAddExercise_Click;
+            var btnLoadPrepFromLibrary = new Button();
+            btnLoadPrepFromLibrary.Click += btnLoadFromLibrary_Click;
+            txtPrepDesc = new TextBox();
+            lstPrepExercises = new ItemsControl();
+
+            txtMainDuration = new TextBox();
+            var btnAddMainExercise = new Button();
+            btnAddMainExercise.Click += btnAddExercise_Click;
+            var btnLoadMainFromLibrary = new Button();
+            btnLoadMainFromLibrary.Click += btnLoadFromLibrary_Click;
+            txtMainDesc = new TextBox();
+            lstMainExercises = new ItemsControl();
+
+            txtCoolDuration = new TextBox();
+            var btnAddCoolExercise = new Button();
+            btnAddCoolExercise.Click += btnAddExercise_Click;
+            var btnLoadCoolFromLibrary = new Button();
+            btnLoadCoolFromLibrary.Click += btnLoadFromLibrary_Click;
+            txtCoolDesc = new TextBox();
+            lstCoolExercises = new ItemsControl();
+
+            btnGoToMatch = new Button();
+            btnGoToMatch.Click += btnGoToMatch_Click;
+
+            // Match
+            panelResetExport = new Grid();
+            btnResetLineup = new Button();
+            // Reset and export each have their own handler, unlike the shared handlers used for
+            // the phase buttons.
+            btnResetLineup.Click += BtnResetLineup_Click;
+            btnExportLineupPdf = new Button();
+            btnExportLineupPdf.Click += BtnExportLineupPdf_Click;
+            btnLoadMatchPlayers = new Button();
+            btnLoadMatchPlayers.Click += btnLoadMatchPlayers_Click;
+            txtMatchOpponent = new TextBox();
+            rdo6 = new RadioButton();
+            // All six buttons from rdo6 to rdo11 raise PlayerCount_Changed. Checked fires only for
+            // the button that becomes checked, never for the one losing its check. Switching from
+            // rdo7 to rdo9 gives a single call with rdo9 as sender. Setting IsChecked to true in
+            // code raises it as well.
+            rdo6.Checked += PlayerCount_Changed;
+            rdo7 = new RadioButton();
+            rdo7.Checked += PlayerCount_Changed;
+            rdo8 = new RadioButton();
+            rdo8.Checked += PlayerCount_Changed;
+            rdo9 = new RadioButton();
+            rdo9.Checked += PlayerCount_Changed;
+            rdo10 = new RadioButton();
+            rdo10.Checked += PlayerCount_Changed;
+            rdo11 = new RadioButton();
+            rdo11.Checked += PlayerCount_Changed;
+            cmbMatchFormation = new ComboBox();
+            rdoStandardSubs = new RadioButton();
+            // Works like the player-count buttons: switching between the two substitution modes
+            // gives one SubType_Changed call, from the newly checked button.
+            rdoStandardSubs.Checked += SubType_Changed;
+            rdoMultiSubs = new RadioButton();
+            rdoMultiSubs.Checked += SubType_Changed;
+            cmbMatchType = new ComboBox();
+            txtCustomEvent1 = new TextBox();
+            // LostFocus runs when keyboard focus leaves the box, not on each keystroke. The shared
+            // handler sees the finished text once per edit, while the player search box reacts to
+            // every character. The coach email box below follows the same rule with its own
+            // handler.
+            txtCustomEvent1.LostFocus += TxtCustomEvent_LostFocus;
+            txtCustomEvent2 = new TextBox();
+            txtCustomEvent2.LostFocus += TxtCustomEvent_LostFocus;
+            txtCustomEvent3 = new TextBox();
+            txtCustomEvent3.LostFocus += TxtCustomEvent_LostFocus;
+            txtCustomEvent4 = new TextBox();
+            txtCustomEvent4.LostFocus += TxtCustomEvent_LostFocus;
+            txtCoachEmail = new TextBox();
+            txtCoachEmail.LostFocus += TxtCoachEmail_LostFocus;
+            stepBadge1 = new Border();
+            stepLabel1 = new TextBlock();
+            stepBadge2 = new Border();
+            stepLabel2 = new TextBlock();
+            stepBadge3 = new Border();
+            stepLabel3 = new TextBlock();
+            btnStepAbsent = new Button();
+            // Each step button has its own handler, so no sender check is needed to tell the three
+            // steps apart.
+            btnStepAbsent.Click += BtnStepAbsent_Click;
+            btnStepBench = new Button();
+            btnStepBench.Click += BtnStepBench_Click;
+            btnStepAssign = new Button();
+            btnStepAssign.Click += BtnStepAssign_Click;
+            txtStepHint = new TextBlock();
+            lstMatchPlayers = new ListBox();
+            // This uses the mouse-up event rather than SelectionChanged. It is tied to mouse
+            // clicks, so selection changes made with the keyboard or from code do not reach this
+            // handler.
+            lstMatchPlayers.MouseLeftButtonUp += LstMatchPlayers_Click;
+            PrepPitchCanvas = new Canvas();
+            // SizeChanged fires after layout whenever ActualWidth or ActualHeight changes,
+            // including the first layout from zero to the real size. DragOver and Drop belong to
+            // WPF drag-and-drop started through DoDragDrop, a separate path from the plain
+            // MouseMove and MouseLeftButtonUp events also subscribed here.
+            PrepPitchCanvas.SizeChanged += PrepPitchCanvas_SizeChanged;
+            PrepPitchCanvas.MouseMove += PrepPitchCanvas_MouseMove;
+            PrepPitchCanvas.MouseLeftButtonUp += PrepPitchCanvas_MouseLeftButtonUp;
+            PrepPitchCanvas.Drop += PrepPitchCanvas_Drop;
+            PrepPitchCanvas.DragOver += PrepPitchCanvas_DragOver;
+            lblLineupCount = new TextBlock();
+            lblBenchCount = new TextBlock();
+            lstBenchStrip = new ItemsControl();
+            lblBenchNames = new TextBlock();
+            lblAbsentCount = new TextBlock();
+            lstAbsentStrip = new ItemsControl();
+            lstStartingLineup = new ListBox();
+
+            // Tests
+            cmbTestPlayer = new ComboBox();
+            // SelectionChanged also fires when the items are replaced and the selection is
+            // cleared. These handlers can therefore receive a null SelectedItem and a
+            // SelectedIndex of -1.
+            cmbTestPlayer.SelectionChanged += cmbTestPlayer_SelectionChanged;
+            cmbTestType = new ComboBox();
+            cmbTestType.SelectionChanged += cmbTestType_SelectionChanged;
+            txtTestCustomName = new TextBox();
+            txtTestUnit = new TextBox();
+            chkLowerIsBetter = new CheckBox();
+            dpTestDate = new DatePicker();
+            txtTestValue = new TextBox();
+            txtTestNotes = new TextBox();
+            btnAddTestResult = new Button();
+            btnAddTestResult.Click += btnAddTestResult_Click;
+            lstPlayerTests = new ListBox();
+            // Like the combo boxes, this list raises SelectionChanged with no selection when its
+            // items are replaced or cleared.
+            lstPlayerTests.SelectionChanged += lstPlayerTests_SelectionChanged;
+            txtTestHeader = new TextBlock();
+            txtTestSubHeader = new TextBlock();
+            txtTestBest = new TextBlock();
+            txtTestLatest = new TextBlock();
+            txtTestTrend = new TextBlock();
+            canvasTestChart = new Canvas();
+            // Fires on the first layout and on every resize, so the chart can be drawn again for
+            // each new width and height.
+            canvasTestChart.SizeChanged += canvasTestChart_SizeChanged;
+            lstTestHistory = new ListView();
+            txtAnthroHeight = new TextBox();
+            txtAnthroWeight = new TextBox();
+            txtAnthroNotes = new TextBox();
+            lstAnthroHistory = new ListView();
+            var btnSaveAnthro = new Button();
+            // btnSaveAnthro is a local, so the height, weight and notes boxes are read only inside
+            // its handler, never through this button later.
+            btnSaveAnthro.Click += btnSaveAnthro_Click;
+
+            // Statistics
+            txtStatsTeamName = new TextBlock();
+            btnStatMatches = new Button();
+            // The three category buttons share btnStatCategory_Click. The sender is the only thing
+            // that tells matches, training and tests apart in that handler.
+            btnStatMatches.Click += btnStatCategory_Click;
+            btnStatTraining = new Button();
+            btnStatTraining.Click += btnStatCategory_Click;
+            btnStatTests = new Button();
+            btnStatTests.Click += btnStatCategory_Click;
+            cmbStatSeason = new ComboBox();
+            // Season and player filters each raise their own handler. A change in either combo box
+            // triggers only that handler, so the two filters are handled separately.
+            cmbStatSeason.SelectionChanged += CmbStatSeason_SelectionChanged;
+            cmbStatPlayer = new ComboBox();
+            cmbStatPlayer.SelectionChanged += cmbStatPlayer_SelectionChanged;
+            var btnExportExcel = new Button();
+            btnExportExcel.Click += BtnExportExcel_Click;
+            panelStatMatches = new Grid();
+            txtStatMatchesPlayed = new TextBlock();
+            txtStatWins = new TextBlock();
+            txtStatDraws = new TextBlock();
+            txtStatLosses = new TextBlock();
+            txtStatGoalsFor = new TextBlock();
+            txtStatGoalsAgainst = new TextBlock();
+            txtStatGoalDiff = new TextBlock();
+            txtStatCleanSheets = new TextBlock();
+            txtStatLeague = new TextBlock();
+            txtStatCup = new TextBlock();
+            txtStatFriendly = new TextBlock();
+            btnSortGoals = new Button();
+            // The three scorer sort buttons share BtnSortScorers_Click, and the three discipline
+            // sort buttons below share BtnSortDisc_Click. In both cases the sender decides the
+            // sort.
+            btnSortGoals.Click += BtnSortScorers_Click;
+            btnSortAssists = new Button();
+            btnSortAssists.Click += BtnSortScorers_Click;
+            btnSortKeyPasses = new Button();
+            btnSortKeyPasses.Click += BtnSortScorers_Click;
+            lstStatTopScorers = new ListView();
+            btnSortDiscDefault = new Button();
+            btnSortDiscDefault.Click += BtnSortDisc_Click;
+            btnSortDiscYellow = new Button();
+            btnSortDiscYellow.Click += BtnSortDisc_Click;
+            btnSortDiscRed = new Button();
+            btnSortDiscRed.Click += BtnSortDisc_Click;
+            lstStatCards = new ListView();
+            panelShotMap = new Border();
+            zonePitchGoals = new Canvas();
+            zonePitchGoals.SizeChanged += ZonePitch_SizeChanged;
+            zonePitchChances = new Canvas();
+            zonePitchChances.SizeChanged += ZonePitch_SizeChanged;
+            zonePitchAssists = new Canvas();
+            zonePitchAssists.SizeChanged += ZonePitch_SizeChanged;
+            zonePitchKeyPasses = new Canvas();
+            zonePitchKeyPasses.SizeChanged += ZonePitch_SizeChanged;
+            var btnExportMatchLog = new Button();
+            // btnExportMatchLog and btnExportExcel are locals, so only their handlers refer to
+            // them after this method.
+            btnExportMatchLog.Click += BtnExportMatchLog_Click;
+            lstStatMatchLog = new ListView();
+            // As with the other ListView double clicks, this can fire over empty space, so the
+            // selected entry may be null.
+            lstStatMatchLog.MouseDoubleClick += LstStatMatchLog_MouseDoubleClick;
+            panelStatTraining = new Grid();
+            txtStatSessions = new TextBlock();
+            txtStatAvgAttend = new TextBlock();
+            txtStatAvgRating = new TextBlock();
+            lstStatAttendance = new ListView();
+            lstStatSessionLog = new ListView();
+            panelStatTests = new Grid();
+            cmbStatTestType = new ComboBox();
+            // Raises its handler on every selection change of the test type, including a cleared
+            // selection when its items are replaced.
+            cmbStatTestType.SelectionChanged += cmbStatTestType_SelectionChanged;
+            txtStatTestLeaderHeader = new TextBlock();
+            lstStatTestLeader = new ListView();
+
+            // About
+            txtAboutVersion = new TextBlock();
+            btnReportBug = new Button();
+            // The three about buttons share BtnAboutLink_Click. The handler receives the button as
+            // sender, and that is the only value that differs between the three calls.
+            btnReportBug.Click += BtnAboutLink_Click;
+            btnSuggestions = new Button();
+            btnSuggestions.Click += BtnAboutLink_Click;
+            btnProducts = new Button();
+            btnProducts.Click += BtnAboutLink_Click;
+        }
+    }
+}

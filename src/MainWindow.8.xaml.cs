@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace FootballBoardV1
+{
+    public partial class MainWindow : Window
+    {
+    }
+}
