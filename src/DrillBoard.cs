@@ -10,19 +10,6 @@ using System.Windows.Controls;
 
 namespace FootballBoardV1
 {
-    public enum DrillElementType
-    {
-        AttackingPlayer,
-        DefendingPlayer,
-        Coach,
-        Ball,
-        GoalSmall,
-        GoalBig,
-        Cone
-    }
-
-    public enum ZoneShape { Rectangle, Ellipse }
-
     public class DrillZone
     {
         public ZoneShape Shape { get; set; }
@@ -36,12 +23,6 @@ namespace FootballBoardV1
         /// Zones created without a colour get this hex string.
         /// </summary>
         public string Color { get; set; } = "#4488FF";
-    }
-
-    public enum ArrowType
-    {
-        Ball,
-        Player
     }
 
     public class DrillArrow

@@ -14,7 +14,6 @@ using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using FootballBoardV1.Models;
-using FootballBoardV1.Services;
 using Microsoft.Win32;
 
 namespace FootballBoardV1

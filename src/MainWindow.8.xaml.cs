@@ -1,8 +1,0 @@
-using System.Windows;
-
-namespace FootballBoardV1
-{
-    public partial class MainWindow : Window
-    {
-    }
-}
