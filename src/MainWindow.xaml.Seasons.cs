@@ -9,7 +9,6 @@
 using System;
 using System.Linq;
 using FootballBoardV1.Models;
-using FootballBoardV1.Services;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
