@@ -30,7 +30,7 @@ namespace FootballBoardV1
         /// Exercises are stored as one JSON file each, named by the exercise Id, under the user's
         /// Documents folder. The constructor creates this folder, so saving can assume it exists.
         /// </summary>
-        private static readonly string LibraryPath = System.IO.Path.Combine(
+        internal static readonly string LibraryPath = System.IO.Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "board4Football", "Exercises");
 
         /// <summary>

@@ -32,16 +32,31 @@ namespace FootballBoardV1
         /// </summary>
         private void ZonePitch_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
         {
-            var finished = GetFilteredMatchesBySeason().Where(m => m.IsFinished).ToList();
-            var fp = cmbStatPlayer?.SelectedItem as Player;
-            Player zp = fp != null && fp.FirstName != "— All" ? fp : null;
-            var allEvents = finished.SelectMany(m => m.Events ?? new List<MatchEvent>()).ToList();
-            if (zp != null) allEvents = allEvents.Where(ev => ev.PlayerId == zp.Id).ToList();
+            var allEvents = GetZoneMapEvents();
             RenderUnifiedZoneMap(zonePitchGoals, CountUnifiedZones(allEvents, "Goal"), "#27AE60");
             RenderUnifiedZoneMap(zonePitchChances, CountUnifiedZones(allEvents, "Chance"), "#9B59B6");
             RenderUnifiedZoneMap(zonePitchAssists, CountUnifiedZones(allEvents, "Assist"), "#2980B9");
             RenderUnifiedZoneMap(zonePitchKeyPasses, CountUnifiedZones(allEvents, "Key Pass"), "#E67E22");
         }
+        /// <summary>
+        /// The events the on-screen zone maps show: those of the season's finished matches, of the
+        /// selected player unless "— All" (or nothing) is selected.
+        /// </summary>
+        private List<MatchEvent> GetZoneMapEvents()
+        {
+            var finished = GetFilteredMatchesBySeason().Where(m => m.IsFinished).ToList();
+            var fp = cmbStatPlayer?.SelectedItem as Player;
+            Player zp = fp != null && fp.FirstName != "— All" ? fp : null;
+            var allEvents = finished.SelectMany(m => m.Events ?? new List<MatchEvent>()).ToList();
+            if (zp != null) allEvents = allEvents.Where(ev => ev.PlayerId == zp.Id).ToList();
+            return allEvents;
+        }
+
+        /// <summary>
+        /// The 5 × 4 zone counts of one event kind over the events the zone maps show.
+        /// </summary>
+        private int[,] GetZoneData(string eventType) => CountUnifiedZones(GetZoneMapEvents(), eventType);
+
         // ================================================================
         // STATS — SORT & FILTER EVENT HANDLERS
         // ================================================================
@@ -86,14 +101,15 @@ namespace FootballBoardV1
             var relevant = filterPlayer == null ? sessions.AsEnumerable()
                 : sessions.Where(s => s.Players.Any(p => p.Name == playerNick || p.Name == filterPlayer.DisplayName));
 
-            // Newest sessions come first in the log.
-            var rel = relevant.OrderByDescending(s => s.Date).ToList();
+            // Newest sessions come first in the log. Date is the day/month/year text the form saves,
+            // so it is parsed to sort and format it; Duration holds the minutes.
+            var rel = relevant.OrderByDescending(s => StatsExporter.ParseDate(s.Date)).ToList();
             lstStatSessionLog.ItemsSource = rel.Select(s => new
             {
-                Weekday = s.Date.ToString("ddd"),
-                DateStr = s.Date.ToString("dd/MM/yyyy"),
-                Duration = $"{s.DurationMinutes}'",
-                Focus = s.Objectives
+                Weekday = StatsExporter.ParseDate(s.Date).ToString("ddd"),
+                DateStr = StatsExporter.ParseDate(s.Date).ToString("dd/MM/yyyy"),
+                Duration = $"{s.Duration}'",
+                Focus = s.SessionType
             }).ToList();
 
             // attendance
@@ -143,14 +159,14 @@ namespace FootballBoardV1
                 }
 
             // Rows are ordered by sessions attended, most first; a player with no positive ratings
-            // shows a rating of 0.
+            // shows a dash.
             var rows = playerRows.Select(kv => new AttendRow
             {
                 PlayerName = kv.Key,
-                Attended = kv.Value.Att,
-                AttendanceRate = kv.Value.Total > 0 ? (100.0 * kv.Value.Att / kv.Value.Total) : 0,
-                Rating = kv.Value.RatingCount > 0 ? kv.Value.RatingSum / kv.Value.RatingCount : 0
-            }).OrderByDescending(r => r.Attended).ToList();
+                Present = kv.Value.Att,
+                Pct = $"{(kv.Value.Total > 0 ? (100.0 * kv.Value.Att / kv.Value.Total) : 0):F0}%",
+                AvgRating = kv.Value.RatingCount > 0 ? (kv.Value.RatingSum / kv.Value.RatingCount).ToString("F1") : "—"
+            }).OrderByDescending(r => r.Present).ToList();
             lstStatAttendance.ItemsSource = rows;
         }
 
@@ -349,12 +365,12 @@ namespace FootballBoardV1
             int actualCS = matches.Count(m => m.GoalsAgainst == 0);
 
             var t = _currentSeason.TeamTarget;
-            UpdateStatCard(txtProgressPoints, pbPoints, txtProgressPointsPct, actualPts, t.Points, false);
-            UpdateStatCard(txtProgressGoalsFor, pbGoalsFor, txtProgressGoalsForPct, actualGF, t.GoalsFor, false);
+            SetTargetProgress(txtProgressPoints, pbPoints, txtProgressPointsPct, actualPts, t.Points, false);
+            SetTargetProgress(txtProgressGoalsFor, pbGoalsFor, txtProgressGoalsForPct, actualGF, t.GoalsFor, false);
             // Goals against is the only card passed true for its final argument, which sets it
             // apart from the other three targets.
-            UpdateStatCard(txtProgressGoalsAgainst, pbGoalsAgainst, txtProgressGoalsAgainstPct, actualGA, t.GoalsAgainst, true);
-            UpdateStatCard(txtProgressCS, pbCS, txtProgressCSPct, actualCS, t.CleanSheets, false);
+            SetTargetProgress(txtProgressGoalsAgainst, pbGoalsAgainst, txtProgressGoalsAgainstPct, actualGA, t.GoalsAgainst, true);
+            SetTargetProgress(txtProgressCS, pbCS, txtProgressCSPct, actualCS, t.CleanSheets, false);
         }
 
         private void RefreshPlayerTargets()

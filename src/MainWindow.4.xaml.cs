@@ -108,13 +108,7 @@ namespace FootballBoardV1
             tag ??= "Main";
 
             // Phase-specific bucket collections
-            ObservableCollection<ExerciseViewModel> bucket = tag switch
-            {
-                "WarmUp" => _warmUpExercises,
-                "Preparatory" => _prepExercises,
-                "CoolDown" => _coolExercises,
-                _ => _mainExercises
-            };
+            ObservableCollection<ExerciseViewModel> bucket = GetPhaseExercises(tag);
 
             // The three-drill cap is checked before the editor opens, so a full phase never shows
             // the dialog.
@@ -138,15 +132,194 @@ namespace FootballBoardV1
             // bucket.
             if (win.ShowDialog() == true && win.ResultExercise != null)
             {
-                bucket.Add(new ExerciseViewModel
+                AddExerciseRow(bucket, win.ResultExercise, tag);
+            }
+        }
+
+        /// <summary>
+        /// The exercise list of the phase a Tag names; any other value means the main phase.
+        /// </summary>
+        private ObservableCollection<ExerciseViewModel> GetPhaseExercises(string tag) => tag switch
+        {
+            "WarmUp" => _warmUpExercises,
+            "Preparatory" => _prepExercises,
+            "CoolDown" => _coolExercises,
+            _ => _mainExercises
+        };
+
+        /// <summary>
+        /// Adds an exercise to a phase's list as a row that keeps the exercise itself as Source and
+        /// the tag that chose the list as PhaseTag.
+        /// </summary>
+        private static void AddExerciseRow(ObservableCollection<ExerciseViewModel> bucket, Exercise ex, string tag)
+        {
+            bucket.Add(new ExerciseViewModel
+            {
+                Id = ex.Id,
+                Name = ex.Title,
+                Category = ex.Category,
+                DurationMinutes = ex.DurationMinutes,
+                Source = ex,
+                PhaseTag = tag
+            });
+        }
+
+        /// <summary>
+        /// Adds a drill saved in the drill editor's library to the phase the button's Tag names,
+        /// under the same three-per-phase cap as a new drill.
+        /// </summary>
+        private void btnLoadFromLibrary_Click(object sender, RoutedEventArgs e)
+        {
+            string tag = (sender as Button)?.Tag?.ToString() ?? "Main";
+            var bucket = GetPhaseExercises(tag);
+            if (bucket.Count >= 3)
+            {
+                MessageBox.Show("Maximum 3 exercises per phase.", "Limit reached");
+                return;
+            }
+
+            // One JSON file per exercise; unreadable files are skipped as the other loaders do.
+            var library = new List<Exercise>();
+            if (Directory.Exists(ExerciseEditorWindow.LibraryPath))
+                foreach (var f in Directory.GetFiles(ExerciseEditorWindow.LibraryPath, "*.json"))
                 {
-                    Id = win.ResultExercise.Id,
-                    Name = win.ResultExercise.Title,
-                    Category = win.ResultExercise.Category,
-                    DurationMinutes = win.ResultExercise.DurationMinutes,
-                    Source = win.ResultExercise,
-                    PhaseTag = tag
-                });
+                    try
+                    {
+                        var ex = JsonSerializer.Deserialize<Exercise>(File.ReadAllText(f));
+                        if (ex != null) library.Add(ex);
+                    }
+                    catch { }
+                }
+            if (!library.Any())
+            {
+                MessageBox.Show("The exercise library is empty. Save a drill to the library from the drill editor first.", "Library");
+                return;
+            }
+
+            var picked = ShowExercisePickerPopup(library.OrderBy(x => x.Title).ToList());
+            if (picked != null) AddExerciseRow(bucket, picked, tag);
+        }
+
+        /// <summary>
+        /// Opens a modal list with one button per library drill. Clicking a button records that
+        /// drill and closes the window. Closing it any other way returns null.
+        /// </summary>
+        private Exercise? ShowExercisePickerPopup(List<Exercise> library)
+        {
+            Exercise? result = null;
+            var win = new Window
+            {
+                Title = "Exercise Library",
+                Width = 320, SizeToContent = SizeToContent.Height, MaxHeight = 500,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                Owner = this, ResizeMode = ResizeMode.NoResize,
+                Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(26, 37, 47))
+            };
+            var sp = new StackPanel { Margin = new Thickness(12) };
+            sp.Children.Add(new TextBlock { Text = "Select a drill", Foreground = System.Windows.Media.Brushes.White,
+                FontWeight = FontWeights.Bold, FontSize = 13, Margin = new Thickness(0, 0, 0, 10) });
+            foreach (var ex in library)
+            {
+                var btn = new Button
+                {
+                    Content = $"{ex.Title}   ({ex.Category}, {ex.DurationMinutes} min)",
+                    Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(15, 52, 96)),
+                    Foreground = System.Windows.Media.Brushes.White,
+                    BorderThickness = new Thickness(0),
+                    Margin = new Thickness(0, 0, 0, 4),
+                    Padding = new Thickness(10, 7, 10, 7),
+                    HorizontalContentAlignment = HorizontalAlignment.Left
+                };
+                // The closure captures this loop's ex, so each button returns its own drill.
+                btn.Click += (s, e) => { result = ex; win.Close(); };
+                sp.Children.Add(btn);
+            }
+            win.Content = new ScrollViewer { Content = sp, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+            win.ShowDialog();
+            return result;
+        }
+
+        /// <summary>
+        /// Refills the form from a session file chosen in the Sessions folder: date, duration,
+        /// type, location, the four phases' descriptions and minutes, and their drills.
+        /// </summary>
+        private void btnLoadSession_Click(object sender, RoutedEventArgs e)
+        {
+            string sessionsFolder = Path.Combine(dataPath, "Sessions");
+            Directory.CreateDirectory(sessionsFolder);
+            var dlg = new Microsoft.Win32.OpenFileDialog
+            {
+                Title = "Load Training Session",
+                Filter = "Training session|*.json",
+                InitialDirectory = sessionsFolder
+            };
+            if (dlg.ShowDialog() != true) return;
+            try
+            {
+                var s = JsonSerializer.Deserialize<TrainingSessionSave>(File.ReadAllText(dlg.FileName));
+                if (s == null) return;
+                txtTrainingDate.Text = s.Date;
+                txtTrainingDuration.Text = s.Duration;
+                // A type that is not among the choices leaves no type selected.
+                cmbTrainingType.SelectedItem = cmbTrainingType.Items.OfType<ComboBoxItem>()
+                    .FirstOrDefault(i => i.Content?.ToString() == s.SessionType);
+                txtTrainingLocation.Text = s.Location;
+                txtWarmUpDesc.Text = s.WarmUpDesc;
+                txtWarmUpDuration.Text = s.WarmUpMin;
+                txtPrepDesc.Text = s.PrepDesc;
+                txtPrepDuration.Text = s.PrepMin;
+                txtMainDesc.Text = s.MainDesc;
+                txtMainDuration.Text = s.MainMin;
+                txtCoolDesc.Text = s.CoolDesc;
+                txtCoolDuration.Text = s.CoolMin;
+                _warmUpExercises.Clear();
+                _prepExercises.Clear();
+                _mainExercises.Clear();
+                _coolExercises.Clear();
+                RestoreExercises(_warmUpExercises, s.WarmUpExercises);
+                RestoreExercises(_prepExercises, s.PrepExercises);
+                RestoreExercises(_mainExercises, s.MainExercises);
+                RestoreExercises(_coolExercises, s.CoolExercises);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Load failed: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Sends the plan on the form to the print dialog: the ticked expected players grouped by
+        /// role, and each phase with its drills.
+        /// </summary>
+        private void btnExportPDF_Click(object sender, RoutedEventArgs e)
+        {
+            var data = new TrainingPdfData
+            {
+                Date = txtTrainingDate.Text,
+                Duration = txtTrainingDuration.Text,
+                SessionType = (cmbTrainingType.SelectedItem as ComboBoxItem)?.Content?.ToString() ?? "",
+                Location = txtTrainingLocation.Text,
+                PlayersByRole = BuildPlayersByRole(_expectedPlayers.Where(p => p.IsExpected).ToList()),
+                WarmUpDesc = txtWarmUpDesc.Text,
+                WarmUpMin = txtWarmUpDuration.Text,
+                WarmUpExercises = _warmUpExercises.Select(x => x.Source).ToList(),
+                PrepDesc = txtPrepDesc.Text,
+                PrepMin = txtPrepDuration.Text,
+                PrepExercises = _prepExercises.Select(x => x.Source).ToList(),
+                MainDesc = txtMainDesc.Text,
+                MainMin = txtMainDuration.Text,
+                MainExercises = _mainExercises.Select(x => x.Source).ToList(),
+                CoolDesc = txtCoolDesc.Text,
+                CoolMin = txtCoolDuration.Text,
+                CoolExercises = _coolExercises.Select(x => x.Source).ToList()
+            };
+            try
+            {
+                TrainingPdfExporter.ExportToFile(data);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Export failed: " + ex.Message);
             }
         }
 
@@ -207,7 +380,7 @@ namespace FootballBoardV1
                 CoolExercises = _coolExercises.ToList()
             };
 
-            // The folder is not created here. btnSaveSession_Click creates it before writing.
+            // The folder is not created here. PostTrainingWindow creates it before writing.
             string sessionsFolder = Path.Combine(dataPath, "Sessions");
             var win = new PostTrainingWindow(_attendancePlayers, session, sessionsFolder, "");
             win.Owner = this;
@@ -244,10 +417,10 @@ namespace FootballBoardV1
                     CoolExercises = _coolExercises.ToList(),
                     Players = _attendancePlayers.Select(p => new TrainPlayerAttend
                     {
-                        Id = p.Id,
-                        Number = p.JerseyNumber,
-                        Nickname = p.Nickname,
-                        Present = p.Present
+                        Name = p.Nickname,
+                        Attended = p.Present,
+                        Rating = p.Rating,
+                        Comment = p.Comment
                     }).ToList()
                 };
 

@@ -148,7 +148,7 @@ namespace FootballBoardV1
         private RadioButton rdo9;
         private RadioButton rdo10;
         private RadioButton rdo11;
-        private ComboBox cmbMatchFormation;
+        internal ComboBox cmbMatchFormation;
         private RadioButton rdoStandardSubs;
         private RadioButton rdoMultiSubs;
         private ComboBox cmbMatchType;

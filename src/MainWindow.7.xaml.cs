@@ -141,10 +141,11 @@ namespace FootballBoardV1
 
         /// <summary>
         /// Adds one thin line segment to the canvas. A null stroke falls back to lc, so callers can
-        /// pass a per-line colour or use the shared default.
+        /// pass a per-line colour or use the shared default; without lc the line is the faint
+        /// white the zone maps draw with.
         /// </summary>
         private static void MkPitchLine(double x1, double y1, double x2, double y2,
-            SolidColorBrush? stroke, Canvas canvas, SolidColorBrush lc)
+            SolidColorBrush? stroke, Canvas canvas, SolidColorBrush? lc = null)
         {
             canvas.Children.Add(new Line
             {
@@ -152,7 +153,7 @@ namespace FootballBoardV1
                 Y1 = y1,
                 X2 = x2,
                 Y2 = y2,
-                Stroke = stroke ?? lc,
+                Stroke = stroke ?? lc ?? new SolidColorBrush(Color.FromArgb(60, 255, 255, 255)),
                 StrokeThickness = 0.7
             });
         }

@@ -110,14 +110,14 @@ public partial class MainWindow
         double bottom = H * 0.98;
 
         // Touch and Goal Lines
-        DrawPitchLineToCanvas(left, top, left + pitchW, top, null, canvas);
-        DrawPitchLineToCanvas(left, bottom, left + pitchW, bottom, null, canvas);
-        DrawPitchLineToCanvas(left, top, left, bottom, null, canvas);
-        DrawPitchLineToCanvas(left + pitchW, top, left + pitchW, bottom, null, canvas);
+        MkPitchLine(left, top, left + pitchW, top, null, canvas);
+        MkPitchLine(left, bottom, left + pitchW, bottom, null, canvas);
+        MkPitchLine(left, top, left, bottom, null, canvas);
+        MkPitchLine(left + pitchW, top, left + pitchW, bottom, null, canvas);
 
         // Halfway Line
         double midY = (top + bottom) / 2;
-        DrawPitchLineToCanvas(left, midY, left + pitchW, midY, null, canvas);
+        MkPitchLine(left, midY, left + pitchW, midY, null, canvas);
 
         // Centre Circle
         double circR = pitchW * 0.13;
@@ -134,27 +134,27 @@ public partial class MainWindow
         // horizontally.
         double boxH = (bottom - top) * 0.18;
         double boxL = left + (pitchW - boxW) / 2;
-        DrawPitchLineToCanvas(boxL,        top, boxL,        top + boxH, null, canvas);
-        DrawPitchLineToCanvas(boxL + boxW, top, boxL + boxW, top + boxH, null, canvas);
-        DrawPitchLineToCanvas(boxL, top + boxH, boxL + boxW, top + boxH, null, canvas);
+        MkPitchLine(boxL,        top, boxL,        top + boxH, null, canvas);
+        MkPitchLine(boxL + boxW, top, boxL + boxW, top + boxH, null, canvas);
+        MkPitchLine(boxL, top + boxH, boxL + boxW, top + boxH, null, canvas);
         // 6-Yard Top
         double sixW = pitchW * 0.22;
         // The six-yard box is 22% of pitch width and 38% of the penalty box depth, centred the
         // same way.
         double sixH = boxH * 0.38;
         double sixL = left + (pitchW - sixW) / 2;
-        DrawPitchLineToCanvas(sixL,        top, sixL,        top + sixH, null, canvas);
-        DrawPitchLineToCanvas(sixL + sixW, top, sixL + sixW, top + sixH, null, canvas);
-        DrawPitchLineToCanvas(sixL, top + sixH, sixL + sixW, top + sixH, null, canvas);
+        MkPitchLine(sixL,        top, sixL,        top + sixH, null, canvas);
+        MkPitchLine(sixL + sixW, top, sixL + sixW, top + sixH, null, canvas);
+        MkPitchLine(sixL, top + sixH, sixL + sixW, top + sixH, null, canvas);
 
         // Bottom Box
-        DrawPitchLineToCanvas(boxL,        bottom - boxH, boxL,        bottom, null, canvas);
-        DrawPitchLineToCanvas(boxL + boxW, bottom - boxH, boxL + boxW, bottom, null, canvas);
-        DrawPitchLineToCanvas(boxL, bottom - boxH, boxL + boxW, bottom - boxH, null, canvas);
+        MkPitchLine(boxL,        bottom - boxH, boxL,        bottom, null, canvas);
+        MkPitchLine(boxL + boxW, bottom - boxH, boxL + boxW, bottom, null, canvas);
+        MkPitchLine(boxL, bottom - boxH, boxL + boxW, bottom - boxH, null, canvas);
         // 6-Yard Bottom
-        DrawPitchLineToCanvas(sixL,        bottom - sixH, sixL,        bottom, null, canvas);
-        DrawPitchLineToCanvas(sixL + sixW, bottom - sixH, sixL + sixW, bottom, null, canvas);
-        DrawPitchLineToCanvas(sixL, bottom - sixH, sixL + sixW, bottom - sixH, null, canvas);
+        MkPitchLine(sixL,        bottom - sixH, sixL,        bottom, null, canvas);
+        MkPitchLine(sixL + sixW, bottom - sixH, sixL + sixW, bottom, null, canvas);
+        MkPitchLine(sixL, bottom - sixH, sixL + sixW, bottom - sixH, null, canvas);
 
         // Heat Zone Grid (4x5)
         double cellW = pitchW / 4;
@@ -165,9 +165,9 @@ public partial class MainWindow
         // Only interior boundaries are drawn, 3 vertical and 4 horizontal lines, because the outer
         // edges are already the touch and goal lines.
         for (int gy = 1; gy < 4; gy++)
-            DrawPitchLineToCanvas(left + gy * cellW, top, left + gy * cellW, bottom, fillLines, canvas);
+            MkPitchLine(left + gy * cellW, top, left + gy * cellW, bottom, fillLines, canvas);
         for (int gx = 1; gx < 5; gx++)
-            DrawPitchLineToCanvas(left, top + gx * cellH, left + pitchW, top + gx * cellH, fillLines, canvas);
+            MkPitchLine(left, top + gx * cellH, left + pitchW, top + gx * cellH, fillLines, canvas);
 
         // Heat Map Fill & Labels
         for (int gy = 0; gy < 5; gy++)

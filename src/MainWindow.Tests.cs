@@ -134,6 +134,7 @@ namespace FootballBoardV1
                 rec = new PlayerTestRecord
                 {
                     PlayerId = player.Id,
+                    PlayerName = player.DisplayName,
                     TestType = selectedType,
                     CustomName = selectedType == PhysicalTestType.Custom ? txtTestCustomName.Text : string.Empty,
                     Unit = txtTestUnit.Text,
@@ -352,6 +353,39 @@ namespace FootballBoardV1
         // Anthropometry
         // ============================================================
         private string anthroPath => Path.Combine(dataPath, "Anthropometry");
+        private string testsPath => Path.Combine(dataPath, "Tests");
+
+        /// <summary>
+        /// Runs once the window has loaded: reads every test record and measurement from disk,
+        /// fills the player and test-type choices, selects the first type (which sets its unit
+        /// and direction), dates new results today and clears the chart.
+        /// </summary>
+        private void InitTestsTab()
+        {
+            _allTestRecords.Clear();
+            if (Directory.Exists(testsPath))
+                foreach (var f in Directory.GetFiles(testsPath, "*.json"))
+                {
+                    // As with measurements, an unreadable file is skipped silently.
+                    try
+                    {
+                        var r = JsonSerializer.Deserialize<PlayerTestRecord>(File.ReadAllText(f));
+                        if (r != null) _allTestRecords.Add(r);
+                    }
+                    catch { }
+                }
+            LoadAnthroRecords();
+
+            cmbTestPlayer.ItemsSource = Players;
+            // Each item carries the Value that the handlers read through dynamic, and a Name to
+            // show.
+            cmbTestType.ItemsSource = Enum.GetValues<PhysicalTestType>()
+                .Select(t => new { Value = t, Name = t.ToString().Replace("_", " ") }).ToList();
+            cmbTestType.DisplayMemberPath = "Name";
+            cmbTestType.SelectedIndex = 0;
+            dpTestDate.SelectedDate = DateTime.Today;
+            ClearTestChart();
+        }
 
         private void LoadAnthroRecords()
         {

@@ -162,6 +162,10 @@ namespace FootballBoardV1
         /// derived from this list.
         /// </summary>
         public List<TrainPlayerAttend> Players { get; set; } = new List<TrainPlayerAttend>();
+        /// <summary>
+        /// The share (0–100) of the listed players who attended; 0 when none are listed.
+        /// </summary>
+        public double AttendanceRate => Players.Count > 0 ? 100.0 * Players.Count(p => p.Attended) / Players.Count : 0;
     }
 
     public class TrainPlayerAttend

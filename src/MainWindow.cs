@@ -254,6 +254,22 @@ namespace FootballBoardV1
         }
 
         /// <summary>
+        /// The first descendant of type T in the visual tree below parent, searched depth first;
+        /// null when there is none.
+        /// </summary>
+        private static T? FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
+        {
+            for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                var child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
+                if (child is T found) return found;
+                var deeper = FindVisualChild<T>(child);
+                if (deeper != null) return deeper;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Runs as a LayoutUpdated handler because tab widths are zero until layout has run. It
         /// retries on each layout pass until there is room, then unhooks itself.
         /// </summary>

@@ -103,6 +103,8 @@ namespace FootballBoardV1
         public MainWindow()
         {
             InitializeComponent();
+            // Every named control is created here, before anything below reads those fields.
+            CreateLayoutElements();
 
             // Αρχικοποίηση διαδρομών
             playersPath = System.IO.Path.Combine(dataPath, "Players");

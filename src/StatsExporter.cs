@@ -737,7 +737,7 @@ namespace FootballBoardV1
         /// Turns a session's date string into a sortable DateTime: it first tries TryParse with the
         /// current culture, then the three day-first formats with the invariant culture.
         /// </summary>
-        static System.DateTime ParseDate(string s)
+        internal static System.DateTime ParseDate(string s)
         {
             if (System.DateTime.TryParse(s, out var d)) return d;
             foreach (var fmt in new[]{"dd/MM/yyyy","dd.MM.yyyy","dd-MM-yyyy"})

@@ -1,9 +1,10 @@
 /*
- * Tests the model classes' computed rules: a player's age, display name and full position, and a
- * test record's best, latest, trend and display name.
+ * Tests the model classes' computed rules: a player's age, display name and full position, a test
+ * record's best, latest, trend and display name, and a training session's attendance rate.
  */
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using FootballBoardV1.Models;
 using Xunit;
 
@@ -65,6 +66,19 @@ namespace FootballBoardV1.Tests
         {
             Assert.Equal("Sprint10m", new PlayerTestRecord { TestType = PhysicalTestType.Sprint10m, CustomName = "x" }.DisplayName);
             Assert.Equal("Agility T", new PlayerTestRecord { TestType = PhysicalTestType.Custom, CustomName = "Agility T" }.DisplayName);
+        }
+
+        [Fact]
+        public void AttendanceRate_IsShareOfListedPlayersWhoAttended()
+        {
+            static TrainingSessionSave Session(params bool[] attended) => new TrainingSessionSave
+            {
+                Players = attended.Select(a => new TrainPlayerAttend { Attended = a }).ToList()
+            };
+            Assert.Equal(100, Session(true, true).AttendanceRate);
+            Assert.Equal(25, Session(true, false, false, false).AttendanceRate);
+            Assert.Equal(0, Session(false, false).AttendanceRate);
+            Assert.Equal(0, Session().AttendanceRate);
         }
     }
 }
