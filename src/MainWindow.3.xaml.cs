@@ -434,9 +434,10 @@ namespace FootballBoardV1
 
         private void MainTabControl_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            // Runs whenever a selection change reaches this handler while the tab headed
-            // "TRAINING" is selected. The header text must match exactly.
-            if (MainTabControl.SelectedItem is TabItem ti &&
+            // Runs when the tab headed "TRAINING" becomes selected; the header text must match
+            // exactly. Selection changes that bubble up from lists and combo boxes inside the tabs
+            // are left alone, so they don't reset the form.
+            if (e.OriginalSource == MainTabControl && MainTabControl.SelectedItem is TabItem ti &&
                 ti.Header?.ToString() == "TRAINING")
             {
                 // Each time, the date box is reset to today in day/month/year form, replacing any

@@ -10,6 +10,8 @@
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
 
 namespace FootballBoardV1
 {
@@ -649,6 +651,430 @@ namespace FootballBoardV1
             btnSuggestions.Click += BtnAboutLink_Click;
             btnProducts = new Button();
             btnProducts.Click += BtnAboutLink_Click;
+            // ── Layout: every control above placed in the window ──────────────
+            // Title bar: the drag area, the info button and the window buttons.
+            btnInfoTab.Content = "ℹ Info";
+            btnInfoTab.Padding = new Thickness(10, 2, 10, 2);
+            infoTabBorder.Child = btnInfoTab;
+            infoTabBorder.Margin = new Thickness(0, 0, 8, 0);
+            btnMinimize.Content = "—";
+            btnMaximize.Content = "□";
+            btnClose.Content = "✕";
+            var titleButtons = Line(infoTabBorder, btnMinimize, btnMaximize, btnClose);
+            foreach (var b in new[] { btnMinimize, btnMaximize, btnClose }) b.Width = 36;
+            DockPanel.SetDock(titleButtons, Dock.Right);
+            var titleDock = new DockPanel();
+            titleDock.Children.Add(titleButtons);
+            titleDock.Children.Add(new TextBlock { Text = "⚽ Football Board", Foreground = Brushes.White, FontWeight = FontWeights.Bold, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10, 0, 0, 0) });
+            titleBar.Child = titleDock;
+            titleBar.Height = 34;
+            titleBar.Background = new SolidColorBrush(Color.FromRgb(26, 37, 47));
+
+            // PLAYERS: the roster on the left, the selected player's details on the right.
+            txtSearchPlayer.Width = 220;
+            lstPlayers.ItemTemplate = RowTemplate(new[] { "JerseyNumber", "DisplayName" });
+            var rosterTop = Col(Field("Search", txtSearchPlayer, 220), Btn(btnAddPlayer, "+ Add Player"));
+            brdPlayerDetails.Visibility = Visibility.Collapsed;
+            brdPlayerDetails.BorderBrush = Brushes.LightGray;
+            brdPlayerDetails.BorderThickness = new Thickness(1);
+            brdPlayerDetails.Padding = new Thickness(12);
+            txtDetFullName.FontSize = 18;
+            txtDetFullName.FontWeight = FontWeights.Bold;
+            brdPlayerDetails.Child = Col(txtDetFullName, txtDetNickname,
+                Figure("Number", txtDetNumber), Figure("Position", txtDetPosition), Figure("Status", txtDetStatus),
+                Figure("Strong foot", txtDetFoot), Figure("Age", txtDetAge), Figure("Height", txtDetHeight),
+                Figure("Weight", txtDetWeight), Figure("Last physical", txtDetPhysDate), Figure("Phone", txtDetPhone),
+                Figure("Email", txtDetEmail), Figure("Parent contact", txtDetParent),
+                Line(Btn(btnEditPlayer, "✎ Edit"), Btn(btnDeletePlayer, "🗑 Delete")));
+            var playersTab = Columns2(Fill(rosterTop, lstPlayers), new ScrollViewer { Content = brdPlayerDetails, Margin = new Thickness(10, 0, 0, 0) }, 320);
+
+            // MATCH: settings and steps on the left, the formation pitch in the middle, the
+            // bench, absent and lineup lists on the right.
+            foreach (var (rdo, n) in new[] { (rdo6, 6), (rdo7, 7), (rdo8, 8), (rdo9, 9), (rdo10, 10), (rdo11, 11) })
+            {
+                rdo.Content = n.ToString();
+                rdo.GroupName = "SideSize";
+                rdo.Margin = new Thickness(0, 0, 8, 0);
+            }
+            rdoStandardSubs.Content = "Standard";
+            rdoMultiSubs.Content = "Multi";
+            rdoStandardSubs.GroupName = rdoMultiSubs.GroupName = "SubMode";
+            rdoStandardSubs.Margin = new Thickness(0, 0, 8, 0);
+            foreach (var t in new[] { "League", "Cup", "Friendly" }) cmbMatchType.Items.Add(t);
+            cmbMatchType.SelectedIndex = 0;
+            // MatchSettings' defaults, which LoadMatchSettings replaces from the saved file.
+            var defaults = new MatchSettings();
+            txtCustomEvent1.Text = defaults.CustomEvent1;
+            txtCustomEvent2.Text = defaults.CustomEvent2;
+            txtCustomEvent3.Text = defaults.CustomEvent3;
+            txtCustomEvent4.Text = defaults.CustomEvent4;
+            foreach (var (badge, label, n) in new[] { (stepBadge1, stepLabel1, "1"), (stepBadge2, stepLabel2, "2"), (stepBadge3, stepLabel3, "3") })
+            {
+                badge.Child = new TextBlock { Text = n, Foreground = Brushes.White, FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Center };
+                badge.Width = badge.Height = 22;
+                badge.Background = Brushes.Gray;
+                badge.CornerRadius = new CornerRadius(11);
+                label.Margin = new Thickness(4, 0, 12, 0);
+            }
+            stepLabel1.Text = "Absent";
+            stepLabel2.Text = "Bench";
+            stepLabel3.Text = "Lineup";
+            txtStepHint.TextWrapping = TextWrapping.Wrap;
+            lstMatchPlayers.ItemTemplate = RowTemplate(new[] { "Icon", "JerseyNumber", "DisplayLabel", "RoleShort" });
+            lstMatchPlayers.Height = 260;
+            var matchLeft = new ScrollViewer
+            {
+                VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
+                Content = Col(
+                    Field("Opponent", txtMatchOpponent), Btn(btnLoadMatchPlayers, "Load Squad"),
+                    Caption("Side size"), Line(rdo6, rdo7, rdo8, rdo9, rdo10, rdo11),
+                    Field("Formation", cmbMatchFormation), Caption("Substitutions"), Line(rdoStandardSubs, rdoMultiSubs),
+                    Field("Match type", cmbMatchType),
+                    Caption("Custom events"), Line(Field("Event 1", txtCustomEvent1, 90), Field("Event 2", txtCustomEvent2, 90)),
+                    Line(Field("Event 3", txtCustomEvent3, 90), Field("Event 4", txtCustomEvent4, 90)),
+                    Field("Coach email", txtCoachEmail, 190),
+                    Caption("Steps"), Line(stepBadge1, stepLabel1, stepBadge2, stepLabel2, stepBadge3, stepLabel3),
+                    Line(Btn(btnStepAbsent, "1. Absent"), Btn(btnStepBench, "2. Bench"), Btn(btnStepAssign, "3. Lineup")),
+                    txtStepHint, Caption("Squad"), lstMatchPlayers)
+            };
+            // The pitch is green and accepts drops, so its mouse and drop handlers fire.
+            PrepPitchCanvas.Background = new SolidColorBrush(Color.FromRgb(27, 115, 60));
+            PrepPitchCanvas.AllowDrop = true;
+            PrepPitchCanvas.ClipToBounds = true;
+            panelResetExport.Visibility = Visibility.Collapsed;
+            panelResetExport.ColumnDefinitions.Add(new ColumnDefinition());
+            panelResetExport.ColumnDefinitions.Add(new ColumnDefinition());
+            Btn(btnResetLineup, "↺ Reset Lineup");
+            Btn(btnExportLineupPdf, "🖨 Print Lineup");
+            Grid.SetColumn(btnExportLineupPdf, 1);
+            panelResetExport.Children.Add(btnResetLineup);
+            panelResetExport.Children.Add(btnExportLineupPdf);
+            btnGoToMatch.Visibility = Visibility.Collapsed;
+            Btn(btnGoToMatch, "▶ GO TO MATCH");
+            var pitchTop = Col(Line(lblLineupCount), panelResetExport, btnGoToMatch);
+            var matchMiddle = Fill(pitchTop, PrepPitchCanvas);
+            matchMiddle.Margin = new Thickness(10, 0, 10, 0);
+            foreach (var strip in new[] { lstBenchStrip, lstAbsentStrip })
+            {
+                strip.ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(WrapPanel)));
+                strip.ItemTemplate = RowTemplate(new[] { "DisplayLabel" });
+            }
+            lstStartingLineup.ItemTemplate = RowTemplate(new[] { "JerseyNumber", "DisplayName" });
+            var matchRight = Fill(Col(lblBenchCount, lblBenchNames, lstBenchStrip, lblAbsentCount, lstAbsentStrip, Caption("Starting lineup")), lstStartingLineup);
+            var matchGrid = Columns2(matchLeft, Columns2(matchMiddle, matchRight, 220), 300, true);
+
+            // TRAINING: the session form, the expected players and the four phases.
+            foreach (var t in new[] { "Technical", "Tactical", "Physical", "Match Preparation", "Recovery" })
+                cmbTrainingType.Items.Add(new ComboBoxItem { Content = t });
+            var btnSaveSession = new Button();
+            btnSaveSession.Click += btnSaveSession_Click;
+            var btnAddInjury = new Button();
+            btnAddInjury.Click += btnAddInjury_Click;
+            lstExpectedPlayers.ItemTemplate = RowTemplate(new[] { "JerseyNumber", "Nickname" }, "IsExpected");
+            var trainingTop = Col(
+                Line(Field("Date", txtTrainingDate, 100), Field("Duration (min)", txtTrainingDuration, 90),
+                    Field("Type", cmbTrainingType, 150), Field("Location", txtTrainingLocation, 160)),
+                Line(Btn(btnNewTraining, "New Session"), Btn(btnSaveSession, "💾 Save Session"), Btn(btnLoadSession, "📂 Load Session"),
+                    Btn(btnExportPDF, "🖨 Export PDF"), Btn(btnPostTraining, "✔ Post-Training"), Btn(btnAddInjury, "+ Injury")));
+            var phases = new WrapPanel();
+            foreach (var (title, tag, minutes, desc, add, library, list) in new[]
+            {
+                ("WARM-UP", "WarmUp", txtWarmUpDuration, txtWarmUpDesc, btnAddWarmUpExercise, btnLoadWarmUpFromLibrary, lstWarmUpExercises),
+                ("PREPARATORY", "Preparatory", txtPrepDuration, txtPrepDesc, btnAddPrepExercise, btnLoadPrepFromLibrary, lstPrepExercises),
+                ("MAIN", "Main", txtMainDuration, txtMainDesc, btnAddMainExercise, btnLoadMainFromLibrary, lstMainExercises),
+                ("COOL-DOWN", "CoolDown", txtCoolDuration, txtCoolDesc, btnAddCoolExercise, btnLoadCoolFromLibrary, lstCoolExercises),
+            })
+            {
+                desc.AcceptsReturn = true;
+                desc.TextWrapping = TextWrapping.Wrap;
+                desc.Height = 60;
+                list.ItemTemplate = RowTemplate(new[] { "Name", "DurationDisplay", "Category" }, click: btnRemoveExercise_Click, caption: "✕");
+                phases.Children.Add(new Border
+                {
+                    BorderBrush = Brushes.LightGray, BorderThickness = new Thickness(1), Padding = new Thickness(8),
+                    Margin = new Thickness(0, 0, 10, 10), Width = 330,
+                    Child = Col(Caption(title), Field("Minutes", minutes, 60), Field("Description", desc, 300),
+                        Line(Btn(add, "+ Drill", tag), Btn(library, "📚 From Library", tag)), list)
+                });
+            }
+            lstExpectedPlayers.Height = 420;
+            var expected = Col(Caption("Expected players"), Line(Btn(btnSelectAll, "All"), Btn(btnSelectNone, "None")), lstExpectedPlayers);
+            var trainingGrid = Fill(trainingTop, Columns2(expected, new ScrollViewer { Content = phases, Margin = new Thickness(10, 0, 0, 0) }, 220, true));
+
+            // TESTS: the entry form and the player's tests on the left, the chosen test's
+            // figures, chart and history on the right, measurements below.
+            txtTestCustomName.Visibility = Visibility.Collapsed;
+            txtTestCustomName.Width = 200;
+            txtTestValue.Text = "0.00";
+            chkLowerIsBetter.Content = "Lower is better";
+            cmbTestPlayer.ItemTemplate = RowTemplate(new[] { "JerseyNumber", "DisplayName" });
+            lstPlayerTests.ItemTemplate = RowTemplate(new[] { "DisplayName" });
+            lstPlayerTests.Height = 160;
+            Cols(lstTestHistory, ("Date", "Date|dd/MM/yyyy"), ("Value", "Value"), ("Notes", "Notes"));
+            Cols(lstAnthroHistory, ("Date", "Date|dd/MM/yyyy"), ("Height (cm)", "HeightCm"), ("Weight (kg)", "WeightKg"), ("Notes", "Notes"));
+            lstTestHistory.Height = lstAnthroHistory.Height = 160;
+            canvasTestChart.Height = 280;
+            canvasTestChart.Background = Brushes.White;
+            canvasTestChart.ClipToBounds = true;
+            txtTestHeader.FontSize = 16;
+            txtTestHeader.FontWeight = FontWeights.Bold;
+            var testsLeft = Col(Field("Player", cmbTestPlayer, 200), Field("Test", cmbTestType, 200),
+                Caption("Custom test name (Custom tests)"), txtTestCustomName,
+                Line(Field("Unit", txtTestUnit, 80), chkLowerIsBetter), Field("Date", dpTestDate, 140),
+                Line(Field("Result", txtTestValue, 80), Field("Notes", txtTestNotes, 110)), Btn(btnAddTestResult, "+ Add Result"),
+                Caption("This player's tests"), lstPlayerTests,
+                Caption("Height & weight"), Line(Field("Height (cm)", txtAnthroHeight, 80), Field("Weight (kg)", txtAnthroWeight, 80)),
+                Field("Notes", txtAnthroNotes, 200), Btn(btnSaveAnthro, "💾 Save Measurement"), lstAnthroHistory);
+            var testsRight = Col(txtTestHeader, txtTestSubHeader,
+                Line(Figure("Best", txtTestBest), Figure("Latest", txtTestLatest), Figure("Trend", txtTestTrend)),
+                canvasTestChart, Caption("History"), lstTestHistory);
+            testsRight.Margin = new Thickness(10, 0, 0, 0);
+            var testsGrid = new ScrollViewer { Content = Columns2(testsLeft, testsRight, 240, true) };
+
+            // STATISTICS: filters and category buttons, then one panel per category.
+            txtStatsTeamName.FontSize = 16;
+            txtStatsTeamName.FontWeight = FontWeights.Bold;
+            cmbStatPlayer.ItemTemplate = RowTemplate(new[] { "JerseyNumber", "DisplayName" });
+            var statsTop = Col(txtStatsTeamName,
+                Line(Btn(btnStatMatches, "Matches", "Matches"), Btn(btnStatTraining, "Training", "Training"), Btn(btnStatTests, "Tests", "Tests"),
+                    Field("Season", cmbStatSeason), Field("Player", cmbStatPlayer, 200), Btn(btnExportExcel, "📊 Export to Excel")));
+            Cols(lstStatTopScorers, ("Player", "PlayerName"), ("Goals", "Goals"), ("Assists", "Assists"), ("Key passes", "KeyPasses"));
+            Cols(lstStatCards, ("Player", "PlayerName"), ("Yellow", "Yellow"), ("Red", "Red"), ("Clean sheets", "CleanSheets"));
+            Cols(lstStatMatchLog, ("Date", "MatchDate|dd/MM/yyyy"), ("Opponent", "Opponent"), ("Type", "Type"), ("Result", "ResultDisplay"));
+            lstStatTopScorers.Height = lstStatCards.Height = lstStatMatchLog.Height = 220;
+            var zones = new System.Windows.Controls.Primitives.UniformGrid { Columns = 4 };
+            foreach (var (caption, canvas) in new[] { ("Goals", zonePitchGoals), ("Chances", zonePitchChances), ("Assists", zonePitchAssists), ("Key passes", zonePitchKeyPasses) })
+            {
+                canvas.Height = 260;
+                canvas.Margin = new Thickness(0, 0, 6, 0);
+                zones.Children.Add(Col(Caption(caption), canvas));
+            }
+            panelShotMap.Child = zones;
+            panelStatMatches.Children.Add(Col(
+                Line(Figure("Played", txtStatMatchesPlayed), Figure("Wins", txtStatWins), Figure("Draws", txtStatDraws), Figure("Losses", txtStatLosses)),
+                Line(Figure("Goals for", txtStatGoalsFor), Figure("Goals against", txtStatGoalsAgainst), Figure("Goal difference", txtStatGoalDiff), Figure("Clean sheets", txtStatCleanSheets)),
+                Line(Figure("League", txtStatLeague), Figure("Cup", txtStatCup), Figure("Friendly", txtStatFriendly)),
+                Columns2(Col(Caption("Top scorers"), Line(Btn(btnSortGoals, "Goals", "Goals"), Btn(btnSortAssists, "Assists", "Assists"), Btn(btnSortKeyPasses, "Key passes", "KeyPasses")), lstStatTopScorers),
+                    Col(Caption("Discipline"), Line(Btn(btnSortDiscDefault, "Default", "Default"), Btn(btnSortDiscYellow, "Yellow", "Yellow"), Btn(btnSortDiscRed, "Red", "Red")), lstStatCards), 0),
+                Caption("Zone maps"), panelShotMap,
+                Line(Caption("Match log (double-click for details)"), Btn(btnExportMatchLog, "📊 Export Match Log")), lstStatMatchLog));
+            Cols(lstStatAttendance, ("Player", "PlayerName"), ("Attended", "Present"), ("Attendance", "Pct"), ("Avg rating", "AvgRating"));
+            Cols(lstStatSessionLog, ("Day", "Weekday"), ("Date", "DateStr"), ("Duration", "Duration"), ("Focus", "Focus"));
+            lstStatAttendance.Height = lstStatSessionLog.Height = 300;
+            panelStatTraining.Visibility = Visibility.Collapsed;
+            panelStatTraining.Children.Add(Col(
+                Line(Figure("Sessions", txtStatSessions), Figure("Attendance", txtStatAvgAttend), Figure("Avg rating", txtStatAvgRating)),
+                Columns2(Col(Caption("Attendance per player"), lstStatAttendance), Col(Caption("Session log"), lstStatSessionLog), 0)));
+            Cols(lstStatTestLeader, ("#", "Rank"), ("Player", "PlayerName"), ("Best", "Best"), ("Latest", "Latest"), ("Trend", "Trend"));
+            lstStatTestLeader.Height = 300;
+            panelStatTests.Visibility = Visibility.Collapsed;
+            panelStatTests.Children.Add(Col(Field("Test", cmbStatTestType, 200), txtStatTestLeaderHeader, lstStatTestLeader));
+            var statsGrid = new ScrollViewer { Content = Col(statsTop, panelStatMatches, panelStatTraining, panelStatTests) };
+
+            // SEASON: status, settings and team targets, progress, player targets.
+            bdSeasonStatus.Child = txtSeasonStatus;
+            bdSeasonStatus.Padding = new Thickness(10, 4, 10, 4);
+            bdSeasonStatus.HorizontalAlignment = HorizontalAlignment.Left;
+            txtSeasonStatus.Foreground = Brushes.White;
+            txtSeasonStatus.FontWeight = FontWeights.Bold;
+            var progress = Col(Caption("Progress"));
+            foreach (var (caption, figures, bar, pct) in new[]
+            {
+                ("Points", txtProgressPoints, pbPoints, txtProgressPointsPct),
+                ("Goals for", txtProgressGoalsFor, pbGoalsFor, txtProgressGoalsForPct),
+                ("Goals against", txtProgressGoalsAgainst, pbGoalsAgainst, txtProgressGoalsAgainstPct),
+                ("Clean sheets", txtProgressCS, pbCS, txtProgressCSPct),
+            })
+            {
+                bar.Width = 240;
+                bar.Height = 14;
+                bar.Margin = new Thickness(0, 0, 10, 0);
+                figures.Width = 80;
+                progress.Children.Add(Line(new TextBlock { Text = caption, Width = 110 }, figures, bar, pct));
+            }
+            Cols(lstPlayerTargets, ("Player", "PlayerName"), ("Pos", "Position"), ("Goals", "GoalsDisplay"), ("Goals %", "GoalsPct"),
+                ("Assists", "AssistsDisplay"), ("Assists %", "AssistsPct"), ("Clean sheets", "CleanSheetsDisplay"), ("Conceded", "GoalsConcededDisplay"));
+            ((GridView)lstPlayerTargets.View).Columns.Add(new GridViewColumn { Header = "Edit", CellTemplate = RowTemplate(new string[0], click: BtnEditPlayerTarget_Click, caption: "✎") });
+            lstPlayerTargets.Height = 320;
+            var seasonGrid = new ScrollViewer
+            {
+                Content = Col(bdSeasonStatus,
+                    Line(Field("Team", txtSeasonTeamName), Field("Season", txtSeasonName), Field("Start", dpSeasonStart, 130), Field("End", dpSeasonEnd, 130)),
+                    Caption("Team targets"),
+                    Line(Field("Matches", txtTargetMatches, 70), Field("Points", txtTargetPoints, 70), Field("Goals for", txtTargetGoalsFor, 70),
+                        Field("Goals against", txtTargetGoalsAgainst, 70), Field("Clean sheets", txtTargetCleanSheets, 70)),
+                    Line(Btn(btnSaveSeason, "💾 Save Settings"), Btn(btnStartSeason, "▶ Start Season"), Btn(btnFinishSeason, "■ Finish Season"), Btn(btnNewSeason, "+ New Season")),
+                    progress, Caption("Player targets (double-click or ✎ to edit)"), lstPlayerTargets)
+            };
+
+            // INFO: the version and the feedback and products links. BtnAboutLink_Click tells the
+            // feedback buttons by their Name.
+            txtAboutVersion.Text = "v1.0.1";
+            btnReportBug.Name = "btnReportBug";
+            btnSuggestions.Name = "btnSuggestions";
+            var infoGrid = Col(new TextBlock { Text = "⚽ Football Board", FontSize = 20, FontWeight = FontWeights.Bold },
+                Figure("Version", txtAboutVersion),
+                Line(Btn(btnReportBug, "🐞 Report a Bug"), Btn(btnSuggestions, "💡 Send a Suggestion"), Btn(btnProducts, "🌐 Our Products")));
+
+            // The match tab is index 1 and the info tab the last: the constructor and
+            // BtnInfoTab_Click select them by position, and MainTabControl_SelectionChanged
+            // finds the training tab by its exact header.
+            foreach (var (header, content) in new (string, UIElement)[]
+            {
+                ("PLAYERS", playersTab), ("MATCH", matchGrid), ("TRAINING", trainingGrid), ("TESTS", testsGrid),
+                ("STATISTICS", statsGrid), ("SEASON", seasonGrid), ("INFO", infoGrid),
+            })
+            {
+                if (content is FrameworkElement fe) fe.Margin = new Thickness(10);
+                MainTabControl.Items.Add(new TabItem { Header = header, Content = content });
+            }
+            MainTabControl.LayoutUpdated += PushInfoTabRight;
+
+            var root = new DockPanel();
+            DockPanel.SetDock(titleBar, Dock.Top);
+            root.Children.Add(titleBar);
+            root.Children.Add(MainTabControl);
+            Content = root;
+
+            // The phase boxes and the session form start from the new-session defaults.
+            btnNewTraining_Click(btnNewTraining, new RoutedEventArgs());
+        }
+
+        /// <summary>
+        /// A small bold caption above a group of controls.
+        /// </summary>
+        private static TextBlock Caption(string text) =>
+            new TextBlock { Text = text, FontWeight = FontWeights.Bold, Margin = new Thickness(0, 8, 0, 4) };
+
+        /// <summary>
+        /// Stacks the elements top to bottom.
+        /// </summary>
+        private static StackPanel Col(params UIElement[] children)
+        {
+            var sp = new StackPanel();
+            foreach (var c in children) sp.Children.Add(c);
+            return sp;
+        }
+
+        /// <summary>
+        /// Puts the elements side by side, centred on one line.
+        /// </summary>
+        private static StackPanel Line(params UIElement[] children)
+        {
+            var sp = Col(children);
+            sp.Orientation = Orientation.Horizontal;
+            foreach (var c in children) if (c is FrameworkElement fe) fe.VerticalAlignment = VerticalAlignment.Center;
+            return sp;
+        }
+
+        /// <summary>
+        /// A grey label above an input of the given width.
+        /// </summary>
+        private static StackPanel Field(string label, FrameworkElement input, double width = 160)
+        {
+            input.Width = width;
+            var sp = Col(new TextBlock { Text = label, Foreground = Brushes.Gray }, input);
+            sp.Margin = new Thickness(0, 0, 10, 6);
+            return sp;
+        }
+
+        /// <summary>
+        /// A grey label beside a read-only value.
+        /// </summary>
+        private static StackPanel Figure(string label, TextBlock value)
+        {
+            value.FontWeight = FontWeights.SemiBold;
+            value.Margin = new Thickness(0, 0, 18, 0);
+            return Line(new TextBlock { Text = label + ":", Foreground = Brushes.Gray, Margin = new Thickness(0, 2, 6, 2) }, value);
+        }
+
+        /// <summary>
+        /// Gives a button its caption and, where a handler reads one, its Tag.
+        /// </summary>
+        private static Button Btn(Button button, string caption, object? tag = null)
+        {
+            button.Content = caption;
+            button.Tag = tag;
+            button.Padding = new Thickness(10, 4, 10, 4);
+            button.Margin = new Thickness(0, 0, 6, 6);
+            return button;
+        }
+
+        /// <summary>
+        /// Puts top above fill, which takes the rest of the height.
+        /// </summary>
+        private static DockPanel Fill(UIElement top, UIElement fill)
+        {
+            var dock = new DockPanel();
+            DockPanel.SetDock(top, Dock.Top);
+            dock.Children.Add(top);
+            dock.Children.Add(fill);
+            return dock;
+        }
+
+        /// <summary>
+        /// Two columns: left at the given width (or, with 0, both halves equal) and right taking
+        /// the rest; with leftFixed false the right column has the fixed width instead.
+        /// </summary>
+        private static Grid Columns2(UIElement left, UIElement right, double width, bool leftFixed = false)
+        {
+            var grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = width > 0 && leftFixed ? new GridLength(width) : new GridLength(1, GridUnitType.Star) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = width > 0 && !leftFixed ? new GridLength(width) : new GridLength(1, GridUnitType.Star) });
+            Grid.SetColumn(right, 1);
+            grid.Children.Add(left);
+            grid.Children.Add(right);
+            return grid;
+        }
+
+        /// <summary>
+        /// Shows each row's properties as GridView columns; a path may carry a format after "|".
+        /// </summary>
+        private static void Cols(ListView list, params (string Header, string Path)[] columns)
+        {
+            var view = new GridView();
+            foreach (var (header, path) in columns)
+            {
+                var parts = path.Split('|');
+                var binding = new Binding(parts[0]);
+                if (parts.Length > 1) binding.StringFormat = parts[1];
+                view.Columns.Add(new GridViewColumn { Header = header, DisplayMemberBinding = binding });
+            }
+            list.View = view;
+        }
+
+        /// <summary>
+        /// A one-line row template: a check box bound to checkPath when given, a text per path,
+        /// and, when click is given, a button whose Tag is the row.
+        /// </summary>
+        private static DataTemplate RowTemplate(string[] paths, string? checkPath = null, RoutedEventHandler? click = null, string caption = "")
+        {
+            var panel = new FrameworkElementFactory(typeof(StackPanel));
+            panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            if (checkPath != null)
+            {
+                var check = new FrameworkElementFactory(typeof(CheckBox));
+                check.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, new Binding(checkPath));
+                check.SetValue(FrameworkElement.MarginProperty, new Thickness(0, 2, 8, 2));
+                panel.AppendChild(check);
+            }
+            foreach (var path in paths)
+            {
+                var text = new FrameworkElementFactory(typeof(TextBlock));
+                text.SetBinding(TextBlock.TextProperty, new Binding(path));
+                text.SetValue(FrameworkElement.MarginProperty, new Thickness(0, 2, 10, 2));
+                panel.AppendChild(text);
+            }
+            if (click != null)
+            {
+                var button = new FrameworkElementFactory(typeof(Button));
+                button.SetValue(ContentControl.ContentProperty, caption);
+                button.SetBinding(FrameworkElement.TagProperty, new Binding());
+                button.AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, click);
+                panel.AppendChild(button);
+            }
+            return new DataTemplate { VisualTree = panel };
         }
     }
 }
+
