@@ -908,13 +908,16 @@ namespace FootballBoardV1
             };
 
             // INFO: the version and the feedback and products links. BtnAboutLink_Click tells the
-            // feedback buttons by their Name.
+            // feedback buttons by their Name and posts to the address in their Tag: the feedback
+            // stand-in in stubs/ (see the README).
             txtAboutVersion.Text = "v1.0.1";
             btnReportBug.Name = "btnReportBug";
             btnSuggestions.Name = "btnSuggestions";
             var infoGrid = Col(new TextBlock { Text = "⚽ Football Board", FontSize = 20, FontWeight = FontWeights.Bold },
                 Figure("Version", txtAboutVersion),
-                Line(Btn(btnReportBug, "🐞 Report a Bug"), Btn(btnSuggestions, "💡 Send a Suggestion"), Btn(btnProducts, "🌐 Our Products")));
+                Line(Btn(btnReportBug, "🐞 Report a Bug", "http://localhost:5080/feedback"),
+                    Btn(btnSuggestions, "💡 Send a Suggestion", "http://localhost:5080/feedback"),
+                    Btn(btnProducts, "🌐 Our Products", "http://localhost:5080/")));
 
             // The match tab is index 1 and the info tab the last: the constructor and
             // BtnInfoTab_Click select them by position, and MainTabControl_SelectionChanged
