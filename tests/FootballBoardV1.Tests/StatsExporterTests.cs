@@ -61,6 +61,28 @@ namespace FootballBoardV1.Tests
         }
 
         [Fact]
+        public void TrainingSheet_MarksAttendanceAndAveragesRatingsPerPlayer()
+        {
+            var sessions = new List<TrainingSessionSave>
+            {
+                new TrainingSessionSave { Date = "09/03/2026", SessionType = "Tactical", Players = new List<TrainPlayerAttend>
+                    { new TrainPlayerAttend { Name = "Niko", Attended = true, Rating = 8 }, new TrainPlayerAttend { Name = "Reed", Attended = false } } },
+                new TrainingSessionSave { Date = "02/03/2026", Players = new List<TrainPlayerAttend>
+                    { new TrainPlayerAttend { Name = "Niko", Attended = true, Rating = 7 }, new TrainPlayerAttend { Name = "Reed", Attended = true } } },
+            };
+            using var wb = new XLWorkbook();
+            Build("BuildTrainingSheet", wb, new List<Player> { Nick, Other }, sessions);
+
+            var ws = wb.Worksheet("Training");
+            // Sessions in date order; Other (#4, no nickname: found by last name) first.
+            Assert.StartsWith("02/03/2026", ws.Cell(1, 2).GetString());
+            Assert.Equal("✓", ws.Cell(2, 2).GetString());
+            Assert.Equal("No", ws.Cell(2, 3).GetString());
+            Assert.Equal("—", ws.Cell(2, 4).GetString());
+            Assert.Equal(8, ws.Cell(3, 4).GetValue<int>());   // 7.5 rounds away from zero
+        }
+
+        [Fact]
         public void MatchesSheet_CreditsMinutesAndGoalsPerPlayer()
         {
             var matches = new List<Match> { Played(new DateTime(2026, 3, 1), Ev("Goal", Nick), Ev("Goal", Nick), Ev("Assist", Other)) };
