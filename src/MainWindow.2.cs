@@ -38,6 +38,7 @@ namespace FootballBoardV1
             RenderUnifiedZoneMap(zonePitchAssists, CountUnifiedZones(allEvents, "Assist"), "#2980B9");
             RenderUnifiedZoneMap(zonePitchKeyPasses, CountUnifiedZones(allEvents, "Key Pass"), "#E67E22");
         }
+
         /// <summary>
         /// The events the on-screen zone maps show: those of the season's finished matches, of the
         /// selected player unless "— All" (or nothing) is selected.

@@ -5,7 +5,8 @@
  * user action to the rest of the window's logic. Several controls share one handler, which
  * receives the control that raised the event as its sender. Every field stays null until
  * CreateLayoutElements has run, so it must run before any code reads these fields or expects their
- * events.
+ * events. It then arranges the controls into the title bar and the tabs, with the captions, Tags,
+ * items and row templates the handlers rely on; the small helpers below build those pieces.
  */
 using System.Runtime.CompilerServices;
 using System.Windows;
