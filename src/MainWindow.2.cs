@@ -103,14 +103,15 @@ namespace FootballBoardV1
                 : sessions.Where(s => s.Players.Any(p => p.Name == playerNick || p.Name == filterPlayer.DisplayName));
 
             // Newest sessions come first in the log. Date is the day/month/year text the form saves,
-            // so it is parsed to sort and format it; Duration holds the minutes.
-            var rel = relevant.OrderByDescending(s => StatsExporter.ParseDate(s.Date)).ToList();
-            lstStatSessionLog.ItemsSource = rel.Select(s => new
+            // so it is parsed once to sort and format it; Duration holds the minutes.
+            var rel = relevant.Select(s => (Session: s, Day: StatsExporter.ParseDate(s.Date)))
+                .OrderByDescending(x => x.Day).ToList();
+            lstStatSessionLog.ItemsSource = rel.Select(x => new
             {
-                Weekday = StatsExporter.ParseDate(s.Date).ToString("ddd"),
-                DateStr = StatsExporter.ParseDate(s.Date).ToString("dd/MM/yyyy"),
-                Duration = $"{s.Duration}'",
-                Focus = s.SessionType
+                Weekday = x.Day.ToString("ddd"),
+                DateStr = x.Day.ToString("dd/MM/yyyy"),
+                Duration = $"{x.Session.Duration}'",
+                Focus = x.Session.SessionType
             }).ToList();
 
             // attendance

@@ -178,18 +178,8 @@ namespace FootballBoardV1
                 return;
             }
 
-            // One JSON file per exercise; unreadable files are skipped as the other loaders do.
-            var library = new List<Exercise>();
-            if (Directory.Exists(ExerciseEditorWindow.LibraryPath))
-                foreach (var f in Directory.GetFiles(ExerciseEditorWindow.LibraryPath, "*.json"))
-                {
-                    try
-                    {
-                        var ex = JsonSerializer.Deserialize<Exercise>(File.ReadAllText(f));
-                        if (ex != null) library.Add(ex);
-                    }
-                    catch { }
-                }
+            // One JSON file per exercise.
+            var library = LoadJsonFolder<Exercise>(ExerciseEditorWindow.LibraryPath);
             if (!library.Any())
             {
                 MessageBox.Show("The exercise library is empty. Save a drill to the library from the drill editor first.", "Library");
@@ -415,19 +405,10 @@ namespace FootballBoardV1
                     PrepExercises = _prepExercises.ToList(),
                     MainExercises = _mainExercises.ToList(),
                     CoolExercises = _coolExercises.ToList(),
-                    Players = _attendancePlayers.Select(p => new TrainPlayerAttend
-                    {
-                        Name = p.Nickname,
-                        Attended = p.Present,
-                        Rating = p.Rating,
-                        Comment = p.Comment
-                    }).ToList()
+                    Players = _attendancePlayers.Select(p => p.ToAttend()).ToList()
                 };
 
-                // Dots and slashes in the date text become dashes, so "dd/MM/yyyy" input yields
-                // "Session_dd-MM-yyyy_xxxxxx.json". The six hex characters from a fresh Guid let
-                // several sessions share a date without overwriting each other.
-                string fileName = $"Session_{txtTrainingDate.Text.Replace(".", "-").Replace("/", "-")}_{Guid.NewGuid().ToString("N").Substring(0, 6)}.json";
+                string fileName = TrainingSessionSave.NewFileName(txtTrainingDate.Text);
                 string json = JsonSerializer.Serialize(session, new JsonSerializerOptions { WriteIndented = true });
                 // WriteAllText replaces any file with the same name. Together with the random
                 // suffix, each save produces a separate file.

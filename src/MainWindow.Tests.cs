@@ -356,24 +356,33 @@ namespace FootballBoardV1
         private string testsPath => Path.Combine(dataPath, "Tests");
 
         /// <summary>
+        /// Reads every *.json file in the folder as a T; a missing folder gives an empty list, and,
+        /// as with the other loaders, a file that can't be read or parsed is skipped silently.
+        /// </summary>
+        private static List<T> LoadJsonFolder<T>(string folder) where T : class
+        {
+            var result = new List<T>();
+            if (!Directory.Exists(folder)) return result;
+            foreach (var f in Directory.GetFiles(folder, "*.json"))
+            {
+                try
+                {
+                    var item = JsonSerializer.Deserialize<T>(File.ReadAllText(f));
+                    if (item != null) result.Add(item);
+                }
+                catch { }
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Runs once the window has loaded: reads every test record and measurement from disk,
         /// fills the player and test-type choices, selects the first type (which sets its unit
         /// and direction), dates new results today and clears the chart.
         /// </summary>
         private void InitTestsTab()
         {
-            _allTestRecords.Clear();
-            if (Directory.Exists(testsPath))
-                foreach (var f in Directory.GetFiles(testsPath, "*.json"))
-                {
-                    // As with measurements, an unreadable file is skipped silently.
-                    try
-                    {
-                        var r = JsonSerializer.Deserialize<PlayerTestRecord>(File.ReadAllText(f));
-                        if (r != null) _allTestRecords.Add(r);
-                    }
-                    catch { }
-                }
+            _allTestRecords = LoadJsonFolder<PlayerTestRecord>(testsPath);
             LoadAnthroRecords();
 
             cmbTestPlayer.ItemsSource = Players;

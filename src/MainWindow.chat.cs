@@ -123,6 +123,11 @@ namespace FootballBoardV1
         public List<int> RatingOptions { get; } = Enumerable.Range(0, 11).ToList();
 
         public event PropertyChangedEventHandler? PropertyChanged;
+
+        /// <summary>
+        /// The row as a saved session lists it: by Nickname, with attendance, rating and comment.
+        /// </summary>
+        public TrainPlayerAttend ToAttend() => new TrainPlayerAttend { Name = Nickname, Attended = Present, Rating = Rating, Comment = Comment };
     }
 
     // ViewModel for injuries in Match Details
@@ -166,6 +171,15 @@ namespace FootballBoardV1
         /// The share (0–100) of the listed players who attended; 0 when none are listed.
         /// </summary>
         public double AttendanceRate => Players.Count > 0 ? 100.0 * Players.Count(p => p.Attended) / Players.Count : 0;
+
+        /// <summary>
+        /// A new file name for a session on the given date. Dots and slashes in the date text
+        /// become dashes, so "dd/MM/yyyy" input yields "Session_dd-MM-yyyy_xxxxxx.json". The six hex
+        /// characters from a fresh Guid let several sessions share a date without overwriting each
+        /// other.
+        /// </summary>
+        public static string NewFileName(string date) =>
+            $"Session_{date.Replace(".", "-").Replace("/", "-")}_{Guid.NewGuid().ToString("N").Substring(0, 6)}.json";
     }
 
     public class TrainPlayerAttend

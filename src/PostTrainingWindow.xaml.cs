@@ -38,21 +38,13 @@ namespace FootballBoardV1
             try
             {
                 // Name is the row's Nickname, which is the last name for players without one.
-                _session.Players = _players.Select(p => new TrainPlayerAttend
-                {
-                    Name = p.Nickname,
-                    Attended = p.Present,
-                    Rating = p.Rating,
-                    Comment = p.Comment
-                }).ToList();
+                _session.Players = _players.Select(p => p.ToAttend()).ToList();
                 _session.PlayerCount = _players.Count(p => p.Present);
 
                 Directory.CreateDirectory(_sessionsFolder);
                 // Named the way btnSaveSession_Click names its files, so several sessions can
                 // share a date.
-                string fileName = !string.IsNullOrEmpty(_fileName)
-                    ? _fileName
-                    : $"Session_{_session.Date.Replace(".", "-").Replace("/", "-")}_{Guid.NewGuid().ToString("N").Substring(0, 6)}.json";
+                string fileName = !string.IsNullOrEmpty(_fileName) ? _fileName : TrainingSessionSave.NewFileName(_session.Date);
                 string json = JsonSerializer.Serialize(_session, new JsonSerializerOptions { WriteIndented = true });
                 File.WriteAllText(Path.Combine(_sessionsFolder, fileName), json);
 
