@@ -315,6 +315,7 @@ namespace FootballBoardV1
                     // A null result means the popup was closed without choosing anyone.
                     if (picked == null) return;
                     _positionAssignments[label] = picked;
+                    AvailableForMatch.Remove(picked);
                     if (!StartingLineup.Contains(picked)) StartingLineup.Add(picked);
                     UpdateCounts(); DrawPrepPitch();
                     e.Handled = true;
@@ -399,13 +400,14 @@ namespace FootballBoardV1
 
         /// <summary>
         /// Counts only slots holding a player, because cleared slots stay in the map with null
-        /// values. Example: 4-3-3 with eight players placed shows "LINEUP: 8/11", assuming eleven
-        /// slots.
+        /// values. The total is the selected formation's slot count, taken here because the
+        /// callers run this before DrawPrepPitch refreshes _currentSlots. Example: 4-3-3 with
+        /// eight players placed shows "LINEUP: 8/11".
         /// </summary>
         private void UpdateCounts()
         {
             int filled = _positionAssignments.Values.Count(v => v != null);
-            int total = _currentSlots.Count;
+            int total = GetSlotsForFormation(cmbMatchFormation.SelectedItem?.ToString() ?? "4-3-3").Count;
             lblLineupCount.Text = $"LINEUP: {filled}/{total}";
             lblBenchCount.Text = $"BENCH ({BenchPlayers.Count})";
         }

@@ -435,10 +435,11 @@ public partial class MainWindow
                 foreach (var ev in goals.OrderBy(ev => ev.Minute))
                 {
                     var scorer = Players.FirstOrDefault(pl => pl.Id == ev.PlayerId);
-                    // The name falls back from Nickname to LastName, to the event's Details, then
-                    // to "Opponent". Each ?? step skips only null, so an empty nickname shows as
-                    // empty.
-                    string name = scorer?.Nickname ?? scorer?.LastName ?? ev.Details ?? "Opponent";
+                    // The name falls back from Nickname (when empty) to LastName; without a known
+                    // scorer, to the event's Details, then to "Opponent".
+                    string name = scorer != null
+                        ? (string.IsNullOrEmpty(scorer.Nickname) ? scorer.LastName : scorer.Nickname)
+                        : ev.Details ?? "Opponent";
                     sb.AppendLine($"  {ev.Minute}' — {name}");
                 }
                 sb.AppendLine();

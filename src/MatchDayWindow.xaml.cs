@@ -82,10 +82,15 @@ namespace FootballBoardV1
         /// </summary>
         private Dictionary<Guid, string> _playerSlotMap = new Dictionary<Guid, string>();
         /// <summary>
-        /// Ids of players brought on during this match; the set is passed to SubstitutionWindow on
-        /// every substitution.
+        /// Ids of players brought on during this match, and in standard mode of those taken off; the
+        /// set is passed to SubstitutionWindow on every substitution.
         /// </summary>
         private HashSet<Guid> _substitutedIn = new HashSet<Guid>();
+        /// <summary>
+        /// The formation in play: the main window's selection at kick-off, then the one each
+        /// accepted SubstitutionWindow returns.
+        /// </summary>
+        private string _currentFormation = (Application.Current.MainWindow as MainWindow)?.cmbMatchFormation.SelectedItem?.ToString() ?? "4-3-3";
         private string _opponent = "";
         /// <summary>
         /// Lineup and bench ids captured once at construction, so the saved match records the
@@ -441,8 +446,8 @@ namespace FootballBoardV1
         }
 
         /// <summary>
-        /// Shows jersey number, nickname and full position. The name column binds Nickname
-        /// directly, so a player without a nickname shows a blank name here.
+        /// Shows jersey number, display name and full position. The name column binds DisplayName,
+        /// which falls back to the full name for a player without a nickname.
         /// </summary>
         private DataTemplate BuildPlayerItemTemplate()
         {
@@ -459,7 +464,7 @@ namespace FootballBoardV1
             panel.AppendChild(jerseyTb);
 
             var nameTb = new FrameworkElementFactory(typeof(TextBlock));
-            nameTb.SetBinding(TextBlock.TextProperty, new Binding("Nickname"));
+            nameTb.SetBinding(TextBlock.TextProperty, new Binding("DisplayName"));
             nameTb.SetValue(WidthProperty, 90.0);
             nameTb.SetValue(TextBlock.ForegroundProperty, Brushes.White);
             panel.AppendChild(nameTb);
@@ -998,9 +1003,9 @@ namespace FootballBoardV1
             { MessageBox.Show("Substitutions can only be made during a match or at half time."); return; }
 
             // Formation names and slot layouts come from the application's main window. If it is
-            // not a MainWindow, the defaults are "4-3-3" and a single-entry formation list.
+            // not a MainWindow, the formation list holds only the one in play.
             var mainWin = Application.Current.MainWindow as MainWindow;
-            string currentFormation = mainWin?.cmbMatchFormation.SelectedItem?.ToString() ?? "4-3-3";
+            string currentFormation = _currentFormation;
             // Formations are offered only for the current number of players on the pitch, so after
             // a red card the choices match the smaller side.
             var formationsList = mainWin?.GetFormationsForCount(pitchPlayers.Count) ?? new List<string> { currentFormation };
@@ -1013,6 +1018,7 @@ namespace FootballBoardV1
                 currentFormation, formationsList)
             { Owner = this };
             if (win.ShowDialog() != true) return;
+            _currentFormation = win._currentFormation;
 
             // Mixed change or positions-only change — update slot mapping directly
             if (win.PositionsOnly || win.Substitutions.Count == 0)
@@ -1067,11 +1073,12 @@ namespace FootballBoardV1
                 benchPlayers.Remove(playerIn);
                 benchPlayers.Add(playerOut);
                 // Recorded so later SubstitutionWindow calls receive every player brought on so
-                // far.
+                // far, and in standard mode every player taken off, who may not re-enter.
+                if (!_isMultiSubs) _substitutedIn.Add(playerOut.Id);
                 _substitutedIn.Add(playerIn.Id);
 
-                string outName = playerOut.Nickname ?? playerOut.LastName;
-                string inName = playerIn.Nickname ?? playerIn.LastName;
+                string outName = string.IsNullOrEmpty(playerOut.Nickname) ? playerOut.LastName : playerOut.Nickname;
+                string inName = string.IsNullOrEmpty(playerIn.Nickname) ? playerIn.LastName : playerIn.Nickname;
                 // Substitutions are inserted directly rather than through AddEvent, so they carry
                 // no player id or zone.
                 Timeline.Insert(0, new MatchEvent { Minute = statMinute, EventType = "SUB", Details = $"OUT: {outName}  →  IN: {inName}" });

@@ -29,10 +29,10 @@ namespace FootballBoardV1
             List<Match> matches, List<PlayerTestRecord> testRecords,
             string teamName, Player? playerFilter = null)
         {
-            // Only a null nickname falls back to the last name here; the file name becomes
+            // An empty nickname falls back to the last name here; the file name becomes
             // teamName_Stats_Nick_ followed by today's date as yyyy-MM-dd, or has no player part
             // for a squad export.
-            string suffix = playerFilter != null ? $"_{playerFilter.Nickname ?? playerFilter.LastName}" : "";
+            string suffix = playerFilter != null ? $"_{(string.IsNullOrEmpty(playerFilter.Nickname) ? playerFilter.LastName : playerFilter.Nickname)}" : "";
             var dlg = new Microsoft.Win32.SaveFileDialog
             {
                 Title      = "Export Stats to Excel",

@@ -31,8 +31,8 @@ namespace FootballBoardV1
         private List<Player>      _onBench;
         private readonly bool     _isMultiSubs;
         /// <summary>
-        /// Ids of players already used in a substitution. Unlike the lists, this set is stored as
-        /// given, so ids added here are visible through the caller's reference.
+        /// Ids of players already used in a substitution. Like the lists, this set is a copy, so
+        /// the caller marks only the substitutions of an accepted dialog.
         /// </summary>
         private readonly HashSet<Guid> _substitutedIn;
 
@@ -83,8 +83,8 @@ namespace FootballBoardV1
         private Point    _pitchDragOffset;
 
         /// <summary>
-        /// The caller's collections are copied here, except substitutedIn and availableFormations,
-        /// which are used as given.
+        /// The caller's collections are copied here, except availableFormations, which is used as
+        /// given.
         /// </summary>
         public SubstitutionWindow(
             List<Player>              onPitch,
@@ -103,7 +103,7 @@ namespace FootballBoardV1
             _onPitch      = new List<Player>(onPitch);
             _onBench      = new List<Player>(onBench);
             _isMultiSubs  = isMultiSubs;
-            _substitutedIn = substitutedIn;
+            _substitutedIn = new HashSet<Guid>(substitutedIn);
 
             // Clone so we can preview changes without touching main pitch
             _positionAssignments = new Dictionary<string, Player>(positionAssignments);
@@ -305,10 +305,10 @@ namespace FootballBoardV1
 
         private void lstBench_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Records the candidate from SelectedItem; the actual drag waits for enough mouse
-            // movement.
+            // Records the candidate from the row under the mouse, which the ListBox has not yet
+            // selected; the actual drag waits for enough mouse movement.
             _listDragStartPos  = e.GetPosition(null);
-            _listDragCandidate = lstBench.SelectedItem as Player;
+            _listDragCandidate = (ItemsControl.ContainerFromElement(lstBench, (DependencyObject)e.OriginalSource) as ListBoxItem)?.DataContext as Player;
         }
 
         private void lstBench_PreviewMouseMove(object sender, MouseEventArgs e)
@@ -325,7 +325,7 @@ namespace FootballBoardV1
             if (!_isMultiSubs && _substitutedIn.Contains(_listDragCandidate.Id))
             {
                 MessageBox.Show(
-                    $"{_listDragCandidate.Nickname ?? _listDragCandidate.LastName} cannot re-enter — Standard substitution rules apply.",
+                    $"{(string.IsNullOrEmpty(_listDragCandidate.Nickname) ? _listDragCandidate.LastName : _listDragCandidate.Nickname)} cannot re-enter — Standard substitution rules apply.",
                     "Not allowed", MessageBoxButton.OK, MessageBoxImage.Warning);
                 _listDragCandidate = null;
                 return;
@@ -421,8 +421,8 @@ namespace FootballBoardV1
             if (!_isMultiSubs) _substitutedIn.Add(outPlayer.Id);
             _substitutedIn.Add(inPlayer.Id);
 
-            string outName = outPlayer.Nickname ?? outPlayer.LastName;
-            string inName  = inPlayer.Nickname  ?? inPlayer.LastName;
+            string outName = string.IsNullOrEmpty(outPlayer.Nickname) ? outPlayer.LastName : outPlayer.Nickname;
+            string inName  = string.IsNullOrEmpty(inPlayer.Nickname)  ? inPlayer.LastName  : inPlayer.Nickname;
             _subLog.Insert(0, $"OUT #{outPlayer.JerseyNumber} {outName}  →  IN #{inPlayer.JerseyNumber} {inName}");
 
             Substitutions.Add((outPlayer, inPlayer));

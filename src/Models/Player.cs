@@ -62,5 +62,10 @@ namespace FootballBoardV1.Models
                 return age;
             }
         }
+
+        /// <summary>
+        /// The jersey number and DisplayName, e.g. "#9 Niko"; lists without a template show this.
+        /// </summary>
+        public override string ToString() => $"#{JerseyNumber} {DisplayName}";
     }
 }
