@@ -53,11 +53,6 @@ namespace FootballBoardV1
             return allEvents;
         }
 
-        /// <summary>
-        /// The 5 × 4 zone counts of one event kind over the events the zone maps show.
-        /// </summary>
-        private int[,] GetZoneData(string eventType) => CountUnifiedZones(GetZoneMapEvents(), eventType);
-
         // ================================================================
         // STATS — SORT & FILTER EVENT HANDLERS
         // ================================================================
@@ -114,11 +109,12 @@ namespace FootballBoardV1
                 Focus = x.Session.SessionType
             }).ToList();
 
-            // attendance
-            var allRel = sessions.Where(s => s.Players != null).ToList();
+            // attendance: only sessions with player entries count, so a plan saved before
+            // post-training (an empty Players list) is not taken as a session at 0 %
+            var allRel = sessions.Where(s => s.Players != null && s.Players.Any()).ToList();
             if (filterPlayer != null)
             {
-                // The denominator is every session with a player list, not only sessions this
+                // The denominator is every session with player entries, not only sessions this
                 // player appears in; for example, attending 6 of 10 recorded sessions shows "6/10"
                 // and "60%".
                 int total = allRel.Count;
@@ -126,16 +122,17 @@ namespace FootballBoardV1
                 txtStatSessions.Text = $"{attended}/{total}";
                 double pct = total > 0 ? (100.0 * attended / total) : 0;
                 txtStatAvgAttend.Text = $"{pct:F0}%";
-                var ratings = allRel.SelectMany(s => s.Players.Where(p => p.Name == playerNick))
+                var ratings = allRel.SelectMany(s => s.Players.Where(p => p.Name == playerNick && p.Rating > 0))
                     .Select(p => (double)p.Rating).ToList();
-                // The average rating is rounded half away from zero, so 6.5 shows as 7; "—"
-                // appears when no ratings exist.
+                // Ratings of 0 (absent or unrated) are skipped, as in the per-player table. The
+                // average is rounded half away from zero, so 6.5 shows as 7; "—" appears when no
+                // ratings exist.
                 if (txtStatAvgRating != null) txtStatAvgRating.Text = ratings.Any() ? ((int)Math.Round(ratings.Average(), MidpointRounding.AwayFromZero)).ToString() : "—";
             }
             else
             {
                 // Unfiltered, the count is all loaded sessions, including any whose Players list
-                // is null, while the averages use only sessions that have a player list.
+                // is null or empty, while the averages use only sessions that have player entries.
                 txtStatSessions.Text = sessions.Count.ToString();
                 double avg = allRel.Any() ? allRel.Average(s => s.AttendanceRate) : 0;
                 txtStatAvgAttend.Text = $"{avg:F0}%";
@@ -177,10 +174,13 @@ namespace FootballBoardV1
             // The test-type list holds each distinct test name once, in alphabetical order.
             var names = _allTestRecords.Select(r => r.DisplayName).Distinct().OrderBy(n => n).ToList();
             cmbStatTestType.ItemsSource = names;
-            // Choosing the first item raises SelectionChanged, which fills the leaderboard; an
-            // existing selection is kept as it is.
+            // Choosing the first item raises SelectionChanged, which fills the leaderboard. A
+            // selection the new list still holds is kept without that event, so the leaderboard is
+            // refilled for it here.
             if (cmbStatTestType.SelectedItem == null && names.Any())
                 cmbStatTestType.SelectedIndex = 0;
+            else
+                cmbStatTestType_SelectionChanged(cmbStatTestType, null);
         }
 
         private void cmbStatTestType_SelectionChanged(object sender, SelectionChangedEventArgs e)

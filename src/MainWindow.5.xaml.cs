@@ -343,9 +343,10 @@ namespace FootballBoardV1
                     else if (et == "card")
                     {
                         var cur = cardDict.GetValueOrDefault(ev.PlayerId);
-                        // A card counts as red when Details contains "Red" in any case. Anything
-                        // else, including null Details, counts as yellow.
-                        bool isRed = ev.Details?.Contains("Red", StringComparison.OrdinalIgnoreCase) == true;
+                        // A card counts as red when the text before the name (up to the first
+                        // ':') contains "Red" in any case. Anything else, including null Details,
+                        // counts as yellow.
+                        bool isRed = ev.Details?.Split(':')[0].Contains("Red", StringComparison.OrdinalIgnoreCase) == true;
                         cardDict[ev.PlayerId] = isRed ? (cur.yellow, cur.red + 1) : (cur.yellow + 1, cur.red);
                     }
                 }
@@ -363,9 +364,9 @@ namespace FootballBoardV1
                     var p = Players.FirstOrDefault(pl => pl.Id == pid);
                     if (p == null) continue;
                     // Roles are matched as substrings of the uppercased label, so "lwb" becomes
-                    // "LWB" and counts through "WB".
+                    // "LWB" and counts through "WB", and the roster's "Goalkeeper" counts too.
                     string role = (p.RoleLabel ?? "").ToUpperInvariant();
-                    bool isDefOrGk = role.Contains("GK") || role.Contains("CB") || role.Contains("LB")
+                    bool isDefOrGk = role.Contains("GK") || role.Contains("GOALKEEPER") || role.Contains("CB") || role.Contains("LB")
                                   || role.Contains("RB") || role.Contains("WB") || role.Contains("DEF")
                                   || role.Contains("BACK");
                     if (isDefOrGk)

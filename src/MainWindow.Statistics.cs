@@ -314,13 +314,14 @@ public partial class MainWindow
                 // The result comes from the stored score, not from counting goal events.
                 string result = isWin ? "W" : isDraw ? "D" : "L";
 
-                // These comparisons are exact and case-sensitive, unlike the heat-map counts. A
-                // card is classed by a substring of Details, so text holding both "Yellow" and
-                // "Red" counts in both columns.
-                int goals  = m.Events.Count(ev => ev.EventType == "Goal");
+                // These comparisons are exact and case-sensitive, unlike the heat-map counts. Goals
+                // count ours only, not the "Opponent" goal events. A card is classed by the text
+                // before the name (up to the first ':'), so a second yellow, holding both "Yellow"
+                // and "Red", counts in both columns.
+                int goals  = m.Events.Count(ev => ev.EventType == "Goal" && ev.Details != "Opponent");
                 int assists = m.Events.Count(ev => ev.EventType == "Assist");
-                int yellows = m.Events.Count(ev => ev.EventType == "Card" && (ev.Details ?? "").Contains("Yellow", StringComparison.OrdinalIgnoreCase));
-                int reds    = m.Events.Count(ev => ev.EventType == "Card" && (ev.Details ?? "").Contains("Red",    StringComparison.OrdinalIgnoreCase));
+                int yellows = m.Events.Count(ev => ev.EventType == "Card" && (ev.Details ?? "").Split(':')[0].Contains("Yellow", StringComparison.OrdinalIgnoreCase));
+                int reds    = m.Events.Count(ev => ev.EventType == "Card" && (ev.Details ?? "").Split(':')[0].Contains("Red",    StringComparison.OrdinalIgnoreCase));
                 bool cleanSheet = m.GoalsAgainst == 0;
 
                 // The date is written as text in day/month/year form, not as an Excel date value.
@@ -418,7 +419,7 @@ public partial class MainWindow
             if (pEvs.Any())
             {
                 sb.AppendLine("Events:");
-                foreach (var ev in pEvs.OrderBy(ev => ev.Minute))
+                foreach (var ev in Enumerable.Reverse(pEvs))
                     sb.AppendLine($"  {ev.Minute}' — {ev.EventType}  {ev.Details}");
             }
             else sb.AppendLine("No individual events.");
@@ -432,7 +433,7 @@ public partial class MainWindow
             if (goals.Any())
             {
                 sb.AppendLine("⚽ Goals:");
-                foreach (var ev in goals.OrderBy(ev => ev.Minute))
+                foreach (var ev in Enumerable.Reverse(goals))
                 {
                     var scorer = Players.FirstOrDefault(pl => pl.Id == ev.PlayerId);
                     // The name falls back from Nickname (when empty) to LastName; without a known
@@ -447,13 +448,13 @@ public partial class MainWindow
             if (cards.Any())
             {
                 sb.AppendLine("🟨 Cards:");
-                foreach (var ev in cards.OrderBy(ev => ev.Minute))
+                foreach (var ev in Enumerable.Reverse(cards))
                     sb.AppendLine($"  {ev.Minute}' — {ev.Details}");
                 sb.AppendLine();
             }
             // Everything that is not a goal, assist or card is listed here, so assist events never
             // appear in the all-players view.
-            var others = match.Events.Where(ev => ev.EventType != "Goal" && ev.EventType != "Assist" && ev.EventType != "Card").OrderBy(ev => ev.Minute).ToList();
+            var others = match.Events.Where(ev => ev.EventType != "Goal" && ev.EventType != "Assist" && ev.EventType != "Card").Reverse().ToList();
             if (others.Any())
             {
                 sb.AppendLine("Other events:");

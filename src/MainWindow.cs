@@ -22,8 +22,8 @@ namespace FootballBoardV1
         /// <summary>
         /// Asks for a target path, then builds both sheets in memory and saves only at the end, so
         /// a failure anywhere leaves no partial file and shows one error box. A non-null
-        /// filterPlayer limits the events sheet to that player's events, but the zone sheet comes
-        /// from GetZoneData, which takes only the event kind.
+        /// filterPlayer limits both the events sheet and the zone sheet, which BuildZoneMap counts
+        /// from this match alone, to that player's events.
         /// </summary>
         private void ExportSingleMatch(Match match, Player? filterPlayer)
         {
@@ -70,11 +70,11 @@ namespace FootballBoardV1
                     h.Style.Font.FontColor       = ClosedXML.Excel.XLColor.White;
                 }
 
-                // Events are ordered by minute in both branches, so the sheet reads
-                // chronologically whether or not it is filtered.
+                // Events are saved newest first, so both branches reverse the saved order and the
+                // sheet reads chronologically whether or not it is filtered.
                 var events = filterPlayer == null
-                    ? match.Events.OrderBy(ev => ev.Minute).ToList()
-                    : match.Events.Where(ev => ev.PlayerId == filterPlayer.Id).OrderBy(ev => ev.Minute).ToList();
+                    ? Enumerable.Reverse(match.Events).ToList()
+                    : match.Events.Where(ev => ev.PlayerId == filterPlayer.Id).Reverse().ToList();
 
                 // Data starts under the header row 4. The zebra fill below hits even rows, so the
                 // 2nd, 4th and later events are shaded.
@@ -105,7 +105,7 @@ namespace FootballBoardV1
                 ws2.Cell(1, 1).Style.Font.FontSize = 12;
                 ws2.Range(1, 1, 1, 18).Merge();
 
-                // Each tuple holds the header label, the event key passed to GetZoneData, and the
+                // Each tuple holds the header label, the event key passed to BuildZoneMap, and the
                 // base colour for the heat shading.
                 var zoneGroups = new[]
                 {
@@ -130,7 +130,7 @@ namespace FootballBoardV1
                     ws2.Range(hdrRow, startCol, hdrRow, endCol).Merge();
 
                     // محاسبه ماتریس zone
-                    var vals = GetZoneData(eventKey);
+                    var vals = BuildZoneMap(match, filterPlayer, eventKey);
                     // The block's largest count scales every cell's shading, so each block is
                     // shaded relative to itself and not to the other blocks.
                     int maxVal = 0;

@@ -40,8 +40,9 @@ namespace FootballBoardV1
             var events = matches.SelectMany(m => m.Events ?? new List<MatchEvent>())
                                 .Where(ev => ev.PlayerId == player.Id).ToList();
             var cards = events.Where(ev => ev.EventType == "Card").ToList();
-            // A card is red when its Details say "Red" in any case, as the discipline table reads it.
-            int reds = cards.Count(ev => ev.Details?.Contains("Red", StringComparison.OrdinalIgnoreCase) == true);
+            // A card is red when the text before the name says "Red" in any case, as the discipline
+            // table reads it.
+            int reds = cards.Count(ev => ev.Details?.Split(':')[0].Contains("Red", StringComparison.OrdinalIgnoreCase) == true);
             AddRow(GridMatches, "Appearances", apps.ToString());
             AddRow(GridMatches, "Goals", events.Count(ev => ev.EventType == "Goal").ToString());
             AddRow(GridMatches, "Assists", events.Count(ev => ev.EventType == "Assist").ToString());

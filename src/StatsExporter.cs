@@ -734,15 +734,16 @@ namespace FootballBoardV1
         };
 
         /// <summary>
-        /// Turns a session's date string into a sortable DateTime: it first tries TryParse with the
-        /// current culture, then the three day-first formats with the invariant culture.
+        /// Turns a session's date string into a sortable DateTime: it first tries the three
+        /// day-first formats the training form writes, with the invariant culture, then TryParse
+        /// with the current culture, so a month-first culture never swaps day and month.
         /// </summary>
         internal static System.DateTime ParseDate(string s)
         {
-            if (System.DateTime.TryParse(s, out var d)) return d;
             foreach (var fmt in new[]{"dd/MM/yyyy","dd.MM.yyyy","dd-MM-yyyy"})
                 if (System.DateTime.TryParseExact(s, fmt, System.Globalization.CultureInfo.InvariantCulture,
-                    System.Globalization.DateTimeStyles.None, out d)) return d;
+                    System.Globalization.DateTimeStyles.None, out var d)) return d;
+            if (System.DateTime.TryParse(s, out var c)) return c;
             // Unparseable or empty strings become DateTime.MinValue, so those sessions sort before
             // all dated ones instead of stopping the export.
             return System.DateTime.MinValue;

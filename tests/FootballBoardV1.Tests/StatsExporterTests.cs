@@ -1,9 +1,11 @@
 /*
- * Tests StatsExporter's sheet builders on small data made here. Export opens a save dialog, so the
- * private builders are called by reflection on a workbook the test creates.
+ * Tests StatsExporter's sheet builders and its date reading on small data made here. Export opens a
+ * save dialog, so the private members are called by reflection, the builders on a workbook the
+ * test creates.
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using ClosedXML.Excel;
 using FootballBoardV1.Models;
@@ -129,6 +131,19 @@ namespace FootballBoardV1.Tests
             using var empty = new XLWorkbook();
             Build("BuildShotMapSheet", empty, matches, new List<Player> { Other }, Other);
             Assert.False(empty.Worksheets.Contains("Shot Map"));
+        }
+
+        [Fact]
+        public void ParseDate_ReadsTheFormsDayFirstDateOnAMonthFirstCulture()
+        {
+            var saved = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                var parsed = typeof(StatsExporter).GetMethod("ParseDate", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { "05/03/2026" });
+                Assert.Equal(new DateTime(2026, 3, 5), parsed);
+            }
+            finally { CultureInfo.CurrentCulture = saved; }
         }
     }
 }
