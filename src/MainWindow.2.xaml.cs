@@ -651,9 +651,11 @@ namespace FootballBoardV1
             if (editWindow.ShowDialog() == true)
             {
                 SavePlayerToFile(selected);
-                // The selection has not changed, so SelectionChanged will not fire on its own.
-                // Calling it directly with null args reloads the detail panel from the edited
-                // object.
+                // Player raises no change notice, so the roster rows are refreshed to show the
+                // new name and number. The selection has not changed, so SelectionChanged will not
+                // fire on its own. Calling it directly with null args reloads the detail panel
+                // from the edited object.
+                lstPlayers.Items.Refresh();
                 lstPlayers_SelectionChanged(lstPlayers, null);
             }
         }

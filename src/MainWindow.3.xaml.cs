@@ -485,15 +485,16 @@ namespace FootballBoardV1
                 var role = p.MainRole;
                 // Keywords are substring matches on the upper-cased label, and the first branch
                 // that matches wins. Example: "LWB" contains "WB", so it becomes Defender before
-                // the winger check can see "LW". "CAM" matches "AM" and becomes Midfielder.
+                // the winger check can see "LW". "CAM" matches "AM" and becomes Midfielder. Forward
+                // comes before Winger, because "FORWARD" contains "RW".
                 string rl = (p.RoleLabel ?? "").ToUpperInvariant();
                 
                 // Robust role mapping
                 if (rl.Contains("GK") || rl.Contains("GOALKEEPER")) role = PlayerRole.Goalkeeper;
                 else if (rl.Contains("DEF") || rl.Contains("CB") || rl.Contains("LB") || rl.Contains("RB") || rl.Contains("WB") || rl.Contains("BACK")) role = PlayerRole.Defender;
                 else if (rl.Contains("MID") || rl.Contains("CM") || rl.Contains("DM") || rl.Contains("AM")) role = PlayerRole.Midfielder;
-                else if (rl.Contains("WIN") || rl.Contains("LW") || rl.Contains("RW")) role = PlayerRole.Winger;
                 else if (rl.Contains("FWD") || rl.Contains("ST") || rl.Contains("CF") || rl.Contains("FOR")) role = PlayerRole.Forward;
+                else if (rl.Contains("WIN") || rl.Contains("LW") || rl.Contains("RW")) role = PlayerRole.Winger;
 
                 // Robust side mapping
                 string side = !string.IsNullOrEmpty(p.MainSideLabel) ? p.MainSideLabel : p.MainSide.ToString();

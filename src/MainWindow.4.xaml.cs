@@ -231,7 +231,8 @@ namespace FootballBoardV1
 
         /// <summary>
         /// Refills the form from a session file chosen in the Sessions folder: date, duration,
-        /// type, location, the four phases' descriptions and minutes, and their drills.
+        /// type, location, the four phases' descriptions and minutes, and their drills. Attendance
+        /// and injuries are cleared, as New Session does, so an earlier session's don't carry over.
         /// </summary>
         private void btnLoadSession_Click(object sender, RoutedEventArgs e)
         {
@@ -270,6 +271,8 @@ namespace FootballBoardV1
                 RestoreExercises(_prepExercises, s.PrepExercises);
                 RestoreExercises(_mainExercises, s.MainExercises);
                 RestoreExercises(_coolExercises, s.CoolExercises);
+                _attendancePlayers.Clear();
+                _injuries.Clear();
             }
             catch (Exception ex)
             {
@@ -331,12 +334,12 @@ namespace FootballBoardV1
         private void btnPostTraining_Click(object sender, RoutedEventArgs e)
         {
             // Attendance is rebuilt from scratch on each call, ordered by jersey number. Present
-            // starts true when the player's Id appears in _expectedPlayers. When Nickname is
-            // empty, the last name is used instead.
+            // starts true when the player is ticked in _expectedPlayers. When Nickname is empty,
+            // the last name is used instead.
             _attendancePlayers.Clear();
             foreach (var p in Players.OrderBy(x => x.JerseyNumber))
             {
-                bool isExpected = _expectedPlayers.Any(x => x.Id == p.Id);
+                bool isExpected = _expectedPlayers.Any(x => x.Id == p.Id && x.IsExpected);
                 _attendancePlayers.Add(new PlayerAttendanceViewModel
                 {
                     Id = p.Id,

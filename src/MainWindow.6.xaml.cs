@@ -771,12 +771,14 @@ namespace FootballBoardV1
             btnSaveSession.Click += btnSaveSession_Click;
             var btnAddInjury = new Button();
             btnAddInjury.Click += btnAddInjury_Click;
+            // The session's recorded injuries, shown beside the buttons that fill them.
+            var lstInjuries = new ItemsControl { ItemsSource = _injuries, ItemTemplate = RowTemplate(new[] { "PlayerName", "Description" }) };
             lstExpectedPlayers.ItemTemplate = RowTemplate(new[] { "JerseyNumber", "Nickname" }, "IsExpected");
             var trainingTop = Col(
                 Line(Field("Date", txtTrainingDate, 100), Field("Duration (min)", txtTrainingDuration, 90),
                     Field("Type", cmbTrainingType, 150), Field("Location", txtTrainingLocation, 160)),
                 Line(Btn(btnNewTraining, "New Session"), Btn(btnSaveSession, "💾 Save Session"), Btn(btnLoadSession, "📂 Load Session"),
-                    Btn(btnExportPDF, "🖨 Export PDF"), Btn(btnPostTraining, "✔ Post-Training"), Btn(btnAddInjury, "+ Injury")));
+                    Btn(btnExportPDF, "🖨 Export PDF"), Btn(btnPostTraining, "✔ Post-Training"), Btn(btnAddInjury, "+ Injury"), lstInjuries));
             var phases = new WrapPanel();
             foreach (var (title, tag, minutes, desc, add, library, list) in new[]
             {

@@ -157,10 +157,11 @@ namespace FootballBoardV1
 
             SaveTestRecord(rec);
             RefreshPlayerTestList();
-            // Setting ItemsSource again drops the old selection, so this selection raises
-            // lstPlayerTests_SelectionChanged. That handler sets _currentTestRecord and redraws
-            // the view.
+            // Setting ItemsSource again keeps a selection the new list still holds, and then
+            // selecting it raises no SelectionChanged, so the record's view is drawn here as well.
             lstPlayerTests.SelectedItem = _allTestRecords.FirstOrDefault(r => r.Id == rec.Id);
+            _currentTestRecord = rec;
+            RefreshTestResultsView(rec);
             txtTestValue.Text = "0.00";
             txtTestNotes.Text = string.Empty;
         }
@@ -485,8 +486,9 @@ namespace FootballBoardV1
             // Update player record too
             player.Height = hCm;
             player.Weight = wKg;
-            // The player's stored height and weight follow the latest measurement, which is what
-            // the form falls back to when a player has no history.
+            player.LastPhysicalUpdate = rec.Date;
+            // The player's stored height, weight and last physical date follow the latest
+            // measurement, which is what the form falls back to when a player has no history.
             SavePlayerToFile(player);
 
             txtAnthroNotes.Text = "";

@@ -77,22 +77,24 @@ public partial class MainWindow : Window
 
             // Normalize role label for position determination
             string pos = (p.RoleLabel ?? "MID").ToUpper();
-            // Only the first letter decides the position: a null label counts as MID, and any
-            // label not starting with G, D or M becomes FWD.
+            // The roster's word labels are placed by keyword: "Central Defender" and "Back" are DEF,
+            // "Central Midfielder" and "No. 10 / Attacking Midfielder" MID. Otherwise the first
+            // letter decides: a null label counts as MID, and any label not starting with G, D or
+            // M becomes FWD.
             if (pos.StartsWith("G")) pos = "GK";
-            else if (pos.StartsWith("D")) pos = "DEF";
-            else if (pos.StartsWith("M")) pos = "MID";
+            else if (pos.StartsWith("D") || pos.Contains("DEFENDER") || pos.Contains("BACK")) pos = "DEF";
+            else if (pos.StartsWith("M") || pos.Contains("MIDFIELDER")) pos = "MID";
             else pos = "FWD";
 
             bool isDefGk = pos == "GK" || pos == "DEF";
 
-            // Defender-specific defaults by role (CB/LB/RB/WB)
+            // Defender-specific defaults by role (CB or Central Defender; LB/RB/WB or Back)
             string roleUpper = (p.RoleLabel ?? "").ToUpperInvariant();
-            bool isCenterBack = roleUpper.Contains("CB");
-            bool isSidelineBack = roleUpper.Contains("LB") || roleUpper.Contains("RB") || roleUpper.Contains("WB");
+            bool isCenterBack = roleUpper.Contains("CB") || roleUpper.Contains("CENTRAL DEFENDER");
+            bool isSidelineBack = roleUpper.Contains("LB") || roleUpper.Contains("RB") || roleUpper.Contains("WB") || roleUpper.Contains("BACK");
             // These role defaults only take effect when the position is DEF. For example, "D-LB"
-            // gives 1 goal and 3 assists, while a DEF label without CB, LB, RB or WB gives 2 goals
-            // and 3 assists.
+            // gives 1 goal and 3 assists, while a DEF label without those keywords, such as
+            // "Defensive Midfielder", gives 2 goals and 3 assists.
             int defaultGoals = isCenterBack ? 1 : (isSidelineBack ? 1 : 2);
             int defaultAssists = isCenterBack ? 1 : (isSidelineBack ? 3 : 3);
             // Midfielders get 5 goals and forwards 10, both with 3 assists. Both get -1 instead of

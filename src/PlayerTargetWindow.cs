@@ -100,7 +100,8 @@ namespace FootballBoardV1
 
             var goalsBox = new StackPanel { Orientation = Orientation.Vertical, Width = 155 };
             goalsBox.Children.Add(new TextBlock { Text = "Goals Target", Foreground = (System.Windows.Media.Brush)FindResource("GrayTextBrush"), FontSize = 10, FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 6) });
-            // Each box is pre-filled with the current target.
+            // Each box is pre-filled with the current target; a stored -1 (not applicable) is
+            // pre-filled as 0, so Save's check below accepts the form as shown.
             var txtGoals = new TextBox
             {
                 Text = existing.Goals.ToString(),
@@ -141,7 +142,7 @@ namespace FootballBoardV1
             csBox.Children.Add(new TextBlock { Text = "Clean Sheets Target", Foreground = (System.Windows.Media.Brush)FindResource("GrayTextBrush"), FontSize = 10, FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 6) });
             var txtCS = new TextBox
             {
-                Text = existing.CleanSheets.ToString(),
+                Text = Math.Max(0, existing.CleanSheets).ToString(),
                 Background = (System.Windows.Media.Brush)FindResource("BgMidBrush"),
                 Foreground = (System.Windows.Media.Brush)FindResource("WhiteBrush"),
                 BorderBrush = (System.Windows.Media.Brush)FindResource("AccentGoldBrush"),
@@ -157,7 +158,7 @@ namespace FootballBoardV1
             conBox.Children.Add(new TextBlock { Text = "Goals Conceded Target (lower)", Foreground = (System.Windows.Media.Brush)FindResource("GrayTextBrush"), FontSize = 10, FontWeight = FontWeights.SemiBold, Margin = new Thickness(0, 0, 0, 6) });
             var txtCon = new TextBox
             {
-                Text = existing.GoalsConceded.ToString(),
+                Text = Math.Max(0, existing.GoalsConceded).ToString(),
                 Background = (System.Windows.Media.Brush)FindResource("BgMidBrush"),
                 Foreground = (System.Windows.Media.Brush)FindResource("WhiteBrush"),
                 BorderBrush = (System.Windows.Media.Brush)FindResource("AccentGoldBrush"),
