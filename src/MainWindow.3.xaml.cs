@@ -402,14 +402,15 @@ namespace FootballBoardV1
         /// Counts only slots holding a player, because cleared slots stay in the map with null
         /// values. The total is the selected formation's slot count, taken here because the
         /// callers run this before DrawPrepPitch refreshes _currentSlots. Example: 4-3-3 with
-        /// eight players placed shows "LINEUP: 8/11".
+        /// eight players placed shows "LINEUP: 8/11". The bench count is the players marked Bench,
+        /// as in UpdateBenchSummary.
         /// </summary>
         private void UpdateCounts()
         {
             int filled = _positionAssignments.Values.Count(v => v != null);
             int total = GetSlotsForFormation(cmbMatchFormation.SelectedItem?.ToString() ?? "4-3-3").Count;
             lblLineupCount.Text = $"LINEUP: {filled}/{total}";
-            lblBenchCount.Text = $"BENCH ({BenchPlayers.Count})";
+            lblBenchCount.Text = $"BENCH ({_matchPlayerVMs.Count(vm => vm.State == "Bench")})";
         }
 
         private void btnGoToMatch_Click(object sender, RoutedEventArgs e)
@@ -431,6 +432,8 @@ namespace FootballBoardV1
                 txtCustomEvent1?.Text ?? "Event 1", txtCustomEvent2?.Text ?? "Event 2",
                 txtCustomEvent3?.Text ?? "Event 3", txtCustomEvent4?.Text ?? "Event 4") { Owner = this };
             // Show is non-modal, so the main window stays usable while the match view is open.
+            // When it closes, the views that read the saved matches are refreshed.
+            win.Closed += (_, _) => { RefreshStats(); RefreshSeasonProgress(); RefreshPlayerTargets(); };
             win.Show();
         }
 

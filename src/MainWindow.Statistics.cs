@@ -420,7 +420,7 @@ public partial class MainWindow
             {
                 sb.AppendLine("Events:");
                 foreach (var ev in Enumerable.Reverse(pEvs))
-                    sb.AppendLine($"  {ev.Minute}' — {ev.EventType}  {ev.Details}");
+                    sb.AppendLine($"  {ev.Minute} — {ev.EventType}  {ev.Details}");
             }
             else sb.AppendLine("No individual events.");
         }
@@ -441,7 +441,7 @@ public partial class MainWindow
                     string name = scorer != null
                         ? (string.IsNullOrEmpty(scorer.Nickname) ? scorer.LastName : scorer.Nickname)
                         : ev.Details ?? "Opponent";
-                    sb.AppendLine($"  {ev.Minute}' — {name}");
+                    sb.AppendLine($"  {ev.Minute} — {name}");
                 }
                 sb.AppendLine();
             }
@@ -449,7 +449,7 @@ public partial class MainWindow
             {
                 sb.AppendLine("🟨 Cards:");
                 foreach (var ev in Enumerable.Reverse(cards))
-                    sb.AppendLine($"  {ev.Minute}' — {ev.Details}");
+                    sb.AppendLine($"  {ev.Minute} — {ev.Details}");
                 sb.AppendLine();
             }
             // Everything that is not a goal, assist or card is listed here, so assist events never
@@ -459,7 +459,7 @@ public partial class MainWindow
             {
                 sb.AppendLine("Other events:");
                 foreach (var ev in others)
-                    sb.AppendLine($"  {ev.Minute}' — {ev.EventType}: {ev.Details}");
+                    sb.AppendLine($"  {ev.Minute} — {ev.EventType}: {ev.Details}");
             }
         }
 

@@ -490,6 +490,9 @@ namespace FootballBoardV1
             // The player's stored height, weight and last physical date follow the latest
             // measurement, which is what the form falls back to when a player has no history.
             SavePlayerToFile(player);
+            // The roster's detail panel is filled only on a selection change, so it is reloaded
+            // when it shows this player.
+            if (lstPlayers.SelectedItem == player) lstPlayers_SelectionChanged(lstPlayers, null);
 
             txtAnthroNotes.Text = "";
             RefreshAnthroHistory();

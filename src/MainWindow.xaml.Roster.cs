@@ -81,6 +81,7 @@ namespace FootballBoardV1
             panelResetExport.Visibility = Visibility.Visible;
             SetMatchStep(1);
             UpdateCounts();
+            UpdateBenchSummary();
             DrawPrepPitch();
         }
 
@@ -507,7 +508,7 @@ namespace FootballBoardV1
         /// <summary>
         /// Rebuilds AvailableForMatch and BenchPlayers from the view-model states and leaves absent
         /// players out of both. StartingLineup and _positionAssignments are left untouched, so
-        /// earlier placements survive re-entering this step.
+        /// earlier placements survive re-entering this step, and the starters stay out of the pool.
         /// </summary>
         private void BtnStepAssign_Click(object sender, RoutedEventArgs e)
         {
@@ -515,7 +516,7 @@ namespace FootballBoardV1
             BenchPlayers.Clear();
             foreach (var vm in _matchPlayerVMs)
             {
-                if (vm.State == "Available") AvailableForMatch.Add(vm.Player);
+                if (vm.State == "Available") { if (!StartingLineup.Contains(vm.Player)) AvailableForMatch.Add(vm.Player); }
                 else if (vm.State == "Bench") BenchPlayers.Add(vm.Player);
             }
             UpdateBenchSummary();
