@@ -516,7 +516,7 @@ namespace FootballBoardV1
             BenchPlayers.Clear();
             foreach (var vm in _matchPlayerVMs)
             {
-                if (vm.State == "Available") { if (!StartingLineup.Contains(vm.Player)) AvailableForMatch.Add(vm.Player); }
+                if (vm.State == "Available" && !StartingLineup.Contains(vm.Player)) AvailableForMatch.Add(vm.Player);
                 else if (vm.State == "Bench") BenchPlayers.Add(vm.Player);
             }
             UpdateBenchSummary();
