@@ -241,6 +241,7 @@ namespace FootballBoardV1
                         _arrows.AddRange(board.Arrows);
                         // A null Zones list is treated as no zones.
                         _zones.AddRange(board.Zones ?? new());
+                        UpdateCounts();
                     }
                 }
                 catch { }
@@ -723,9 +724,10 @@ namespace FootballBoardV1
         /// <summary>
         /// Rebuilds only the arrow visuals, so element and zone visuals, including one being
         /// dragged, stay in place. It removes every Path (only curved arrows and their hit paths),
-        /// arrowheads and lines tagged "arrow" except the preview, and curve control handles. Pitch
-        /// markings are tagged "pitch" and stay. Cone triangles sit inside their own Canvas, so
-        /// they are not direct children and are not matched.
+        /// arrowheads and lines tagged "arrow" except the preview, curve control handles and
+        /// straight-arrow endpoint handles. Pitch markings are tagged "pitch" and stay. Cone
+        /// triangles sit inside their own Canvas, so they are not direct children and are not
+        /// matched.
         /// </summary>
         private void RedrawArrowsOnly()
         {
@@ -733,7 +735,7 @@ namespace FootballBoardV1
                 .Where(c => c is System.Windows.Shapes.Path ||
                             (c is Polygon pg && pg.Tag as string == "arrow") ||
                             (c is Line l && l != _previewLine && l.Tag as string == "arrow") ||
-                            c is Ellipse el && el.Tag as string == "ctrl")
+                            c is Ellipse el && (el.Tag as string == "ctrl" || el.Tag as string == "arrowhandle"))
                 .ToList()
                 .ForEach(r => DrillCanvas.Children.Remove(r));
             foreach (var a in _arrows) DrawArrow(a);

@@ -95,7 +95,7 @@ namespace FootballBoardV1
             // The session log accepts either the nickname/last-name form or DisplayName, while the
             // attendance and rating figures below match on the nickname/last-name form alone.
             var relevant = filterPlayer == null ? sessions.AsEnumerable()
-                : sessions.Where(s => s.Players.Any(p => p.Name == playerNick || p.Name == filterPlayer.DisplayName));
+                : sessions.Where(s => s.Players != null && s.Players.Any(p => p.Name == playerNick || p.Name == filterPlayer.DisplayName));
 
             // Newest sessions come first in the log. Date is the day/month/year text the form saves,
             // so it is parsed once to sort and format it; Duration holds the minutes.
@@ -326,7 +326,7 @@ namespace FootballBoardV1
 
             // Update stats team name
             if (txtStatsTeamName != null)
-                txtStatsTeamName.Text = _currentSeason?.TeamName?.ToUpperInvariant() ?? "MY TEAM";
+                txtStatsTeamName.Text = string.IsNullOrEmpty(_currentSeason?.TeamName) ? "MY TEAM" : _currentSeason.TeamName.ToUpperInvariant();
         }
 
         private void RefreshSeasonProgress()

@@ -34,7 +34,7 @@ namespace FootballBoardV1
             var currentSeason = GetActiveSeason();
 
             if (txtStatsTeamName != null)
-                txtStatsTeamName.Text = currentSeason?.TeamName?.ToUpperInvariant() ?? "MY TEAM";
+                txtStatsTeamName.Text = string.IsNullOrEmpty(currentSeason?.TeamName) ? "MY TEAM" : currentSeason.TeamName.ToUpperInvariant();
 
             // ── Combo Season: thêm season đang hoạt động mặc định ──
             if (cmbStatSeason != null)

@@ -173,6 +173,7 @@ namespace FootballBoardV1
             var tests = _allTestRecords.Where(r => r.PlayerId == player.Id).ToList();
             lstPlayerTests.ItemsSource = tests;
             ClearTestChart();
+            _currentTestRecord = null;
         }
 
         private void RefreshTestResultsView(PlayerTestRecord rec)
@@ -469,11 +470,12 @@ namespace FootballBoardV1
                     System.Globalization.CultureInfo.InvariantCulture, out double wKg) || wKg <= 0)
             { MessageBox.Show("Enter a valid weight."); return; }
 
-            // Every save adds a new entry dated today. Saving twice in one day keeps both entries.
+            // Every save adds a new entry dated now. Saving twice in one day keeps both entries,
+            // and the time of day puts the later one first in the history.
             var rec = new AnthroRecord
             {
                 PlayerId = player.Id,
-                Date = DateTime.Today,
+                Date = DateTime.Now,
                 HeightCm = hCm,
                 WeightKg = wKg,
                 Notes = txtAnthroNotes.Text.Trim()

@@ -513,8 +513,8 @@ namespace FootballBoardV1
                         using var http = new System.Net.Http.HttpClient();
                         http.Timeout = TimeSpan.FromSeconds(10);
                         var content = new System.Net.Http.FormUrlEncodedContent(values);
-                        // The HTTP status is not inspected. Any completed response counts as sent.
-                        await http.PostAsync(url, content);
+                        // An error status throws as well, so a rejected report also opens the page.
+                        (await http.PostAsync(url, content)).EnsureSuccessStatusCode();
                         sent = true;
                         input.Close();
                         MessageBox.Show(

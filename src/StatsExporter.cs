@@ -142,9 +142,11 @@ namespace FootballBoardV1
                 if (goals>0)   ws.Cell(matchRow,6).Style.Fill.BackgroundColor = XLColor.FromHtml("#D5F5E3");
                 if (assists>0) ws.Cell(matchRow,7).Style.Fill.BackgroundColor = XLColor.FromHtml("#D6EAF8");
                 // Stripes every second data row: the first match on row 5 stays plain, the one on
-                // row 6 is filled, and so on.
+                // row 6 is filled, and so on. Only cells with no fill yet take it, so the goal and
+                // assist colors stay visible.
                 if ((matchRow - 5) % 2 == 1)
-                    for (int c=1;c<=8;c++) ws.Cell(matchRow,c).Style.Fill.BackgroundColor = XLColor.FromHtml("#F8F9FA");
+                    for (int c=1;c<=8;c++) if (ws.Cell(matchRow,c).Style.Fill.PatternType == XLFillPatternValues.None)
+                        ws.Cell(matchRow,c).Style.Fill.BackgroundColor = XLColor.FromHtml("#F8F9FA");
                 matchRow++;
             }
             // The totals row goes directly under the last match; with no matches it lands on row 5
@@ -208,7 +210,7 @@ namespace FootballBoardV1
                 // The stripe here is chosen by the absolute row number and is applied only to
                 // cells that still have no fill, so rating colors stay visible.
                 if (matchRow%2==0)
-                    for (int c=1;c<=5;c++) if (ws.Cell(matchRow,c).Style.Fill.BackgroundColor == XLColor.NoColor)
+                    for (int c=1;c<=5;c++) if (ws.Cell(matchRow,c).Style.Fill.PatternType == XLFillPatternValues.None)
                         ws.Cell(matchRow,c).Style.Fill.BackgroundColor = XLColor.FromHtml("#F8F9FA");
                 matchRow++;
             }
@@ -332,8 +334,8 @@ namespace FootballBoardV1
                 else { avgCell.Value="—"; avgCell.Style.Font.FontColor=XLColor.LightGray; }
                 avgCell.Style.Alignment.Horizontal=XLAlignmentHorizontalValues.Center;
                 // Every second player row gets the stripe fill across the name, session and
-                // average columns.
-                if (pi%2==1) ws.Row(row).Cells(1,avgCol).Style.Fill.BackgroundColor=XLColor.FromHtml("#F8F9FA");
+                // average columns, in the cells that have no rating color.
+                if (pi%2==1) foreach (var c in ws.Row(row).Cells(1,avgCol).Where(x=>x.Style.Fill.PatternType==XLFillPatternValues.None)) c.Style.Fill.BackgroundColor=XLColor.FromHtml("#F8F9FA");
             }
             ws.Column(1).Width=28;
             for (int c=2;c<=avgCol;c++) ws.Column(c).Width=14;
@@ -439,9 +441,11 @@ namespace FootballBoardV1
             {
                 // Excel sheet names cannot be longer than 31 characters or contain these
                 // characters; the name is cut to 28 and each forbidden character is replaced by an
-                // underscore.
+                // underscore. A name already taken gets a number after it, such as "Matches 2".
                 string sheetName = group.Key.Length>28 ? group.Key[..28] : group.Key;
                 foreach (char c in new[]{':','\\','/','?','*','[',']'}) sheetName=sheetName.Replace(c,'_');
+                string baseName = sheetName;
+                for (int n=2; wb.Worksheets.Contains(sheetName); n++) sheetName=$"{baseName} {n}";
                 var ws = wb.Worksheets.Add(sheetName);
 
                 // Columns are the distinct calendar days (time removed) on which any player in
@@ -508,8 +512,8 @@ namespace FootballBoardV1
                     bestCell.Style.Fill.BackgroundColor=XLColor.FromHtml("#D5F5E3");    latestCell.Style.Fill.BackgroundColor=XLColor.FromHtml("#D6EAF8");
                     bestCell.Style.Font.FontColor=XLColor.FromHtml("#1E8449");           latestCell.Style.Font.FontColor=XLColor.FromHtml("#1A5276");
                     // The stripe is counted from the first player row, so the second, fourth and
-                    // later players are filled.
-                    if ((row-3)%2==1) ws.Row(row).Cells(1,latestCol).Style.Fill.BackgroundColor=XLColor.FromHtml("#F8F9FA");
+                    // later players are filled in the cells that hold no result.
+                    if ((row-3)%2==1) foreach (var c in ws.Row(row).Cells(1,latestCol).Where(x=>x.Style.Fill.PatternType==XLFillPatternValues.None)) c.Style.Fill.BackgroundColor=XLColor.FromHtml("#F8F9FA");
                     row++;
                 }
                 ws.Column(1).Width=28;

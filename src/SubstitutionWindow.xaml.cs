@@ -575,10 +575,9 @@ namespace FootballBoardV1
 
         private void BtnApplyPositions_Click(object sender, RoutedEventArgs e)
         {
-            // Closes as a layout-only result, with Substitutions emptied and PositionsOnly set so
-            // the caller can tell the two outcomes apart.
-            PositionsOnly = true;
-            Substitutions.Clear();  // no actual sub recorded — just formation change
+            // Closes as a layout-only result when no substitution was made. Substitutions already
+            // made on the pitch stay recorded, so the caller logs them as Confirm would.
+            PositionsOnly = Substitutions.Count == 0;
             DialogResult = true;
         }
 
