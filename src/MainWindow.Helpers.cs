@@ -166,7 +166,7 @@ namespace FootballBoardV1
         private static int[,] BuildZoneMap(FootballBoardV1.Models.Match match, FootballBoardV1.Models.Player? filterPlayer, string evType)
         {
             // 5 rows (Y: 0–4) × 4 columns (X: 0–3)
-            var zones = new int[5, 4];
+            var zones = new int[ShotMapRows, ShotMapCols];
             // Pull all events of the given type from the match.
             var evts = match.Events.Where(ev => ev.EventType == evType).ToList();
 
@@ -181,8 +181,8 @@ namespace FootballBoardV1
                 // Coordinates are scaled to the grid, truncated, then clamped so the far edge
                 // lands in the last cell. E.g. ZoneX 0.6 → 2.4 → column 2; ZoneX 1.0 → 4 → clamped
                 // to 3; ZoneY 0.95 → 4.75 → row 4.
-                int col = Math.Min(3, (int)(ev.ZoneX * 4));
-                int row = Math.Min(4, (int)(ev.ZoneY * 5));
+                int col = Math.Min(ShotMapCols - 1, (int)(ev.ZoneX * ShotMapCols));
+                int row = Math.Min(ShotMapRows - 1, (int)(ev.ZoneY * ShotMapRows));
                 zones[row, col]++;
             }
 

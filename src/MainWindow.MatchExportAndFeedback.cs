@@ -119,7 +119,7 @@ namespace FootballBoardV1
                 int startCol = 1;
                 foreach (var (label, eventKey, hexColor) in zoneGroups)
                 {
-                    int endCol = startCol + 4 - 1;   // فقط ۴ ستون
+                    int endCol = startCol + ShotMapCols - 1;   // فقط ۴ ستون
                     int hdrRow = 3;
 
                     ws2.Cell(hdrRow, startCol).Value = label;
@@ -136,13 +136,13 @@ namespace FootballBoardV1
                     int maxVal = 0;
                     // The loops read the matrix as 5 rows by 4 columns, which matches the four
                     // columns each block reserves.
-                    for (int r = 0; r < 5; r++)
-                        for (int c = 0; c < 4; c++)
+                    for (int r = 0; r < ShotMapRows; r++)
+                        for (int c = 0; c < ShotMapCols; c++)
                             if (vals[r, c] > maxVal) maxVal = vals[r, c];
 
-                    for (int r = 0; r < 5; r++)
+                    for (int r = 0; r < ShotMapRows; r++)
                     {
-                        for (int c = 0; c < 4; c++)
+                        for (int c = 0; c < ShotMapCols; c++)
                         {
                             // Grid rows go from the header row + 1, so rows 4–8 hold the five zone
                             // rows.
@@ -185,7 +185,7 @@ namespace FootballBoardV1
                         }
                     }
 
-                    for (int c = 0; c < 4; c++)
+                    for (int c = 0; c < ShotMapCols; c++)
                         ws2.Column(startCol + c).Width = 10;
 
                     // The extra column skipped here is the gap column, which keeps its default
@@ -196,7 +196,7 @@ namespace FootballBoardV1
                 // Row 3 holds the block headers and rows 4–8 the grids, matching the offsets used
                 // above.
                 ws2.Row(3).Height = 20;
-                for (int r = 0; r < 5; r++)
+                for (int r = 0; r < ShotMapRows; r++)
                     ws2.Row(4 + r).Height = 22;
 
                 // Any exception from building or saving, such as a file already open elsewhere,

@@ -55,7 +55,7 @@ public partial class MainWindow
     /// </summary>
     private int[,] CountUnifiedZones(List<MatchEvent> events, string eventType)
     {
-        var zones = new int[5, 4];
+        var zones = new int[ShotMapRows, ShotMapCols];
         foreach (var ev in events)
         {
             // The type match ignores case, and an event with a null EventType never matches.
@@ -63,8 +63,8 @@ public partial class MainWindow
             // Events with a negative coordinate are never counted.
             if (ev.ZoneX < 0 || ev.ZoneY < 0) continue;
 
-            int px = Math.Min(3, (int)(ev.ZoneX * 4));
-            int py = Math.Min(4, (int)(ev.ZoneY * 5));
+            int px = Math.Min(ShotMapCols - 1, (int)(ev.ZoneX * ShotMapCols));
+            int py = Math.Min(ShotMapRows - 1, (int)(ev.ZoneY * ShotMapRows));
             zones[py, px]++;
         }
         return zones;
@@ -86,8 +86,8 @@ public partial class MainWindow
 
         // The total over all 20 cells is the base for the percentages and shading below.
         int total = 0;
-        for (int y = 0; y < 5; y++)
-            for (int x = 0; x < 4; x++)
+        for (int y = 0; y < ShotMapRows; y++)
+            for (int x = 0; x < ShotMapCols; x++)
                 total += zones[y, x];
 
         var baseColor  = (Color)ColorConverter.ConvertFromString(color);
@@ -157,22 +157,22 @@ public partial class MainWindow
         MkPitchLine(sixL, bottom - sixH, sixL + sixW, bottom - sixH, null, canvas);
 
         // Heat Zone Grid (4x5)
-        double cellW = pitchW / 4;
+        double cellW = pitchW / ShotMapCols;
         // These cell sizes match CountUnifiedZones, 4 columns by 5 rows, so zones[gy, gx] is drawn
         // at left + gx * cellW and top + gy * cellH.
-        double cellH = (bottom - top) / 5;
+        double cellH = (bottom - top) / ShotMapRows;
 
         // Only interior boundaries are drawn, 3 vertical and 4 horizontal lines, because the outer
         // edges are already the touch and goal lines.
-        for (int gy = 1; gy < 4; gy++)
-            MkPitchLine(left + gy * cellW, top, left + gy * cellW, bottom, fillLines, canvas);
-        for (int gx = 1; gx < 5; gx++)
-            MkPitchLine(left, top + gx * cellH, left + pitchW, top + gx * cellH, fillLines, canvas);
+        for (int gx = 1; gx < ShotMapCols; gx++)
+            MkPitchLine(left + gx * cellW, top, left + gx * cellW, bottom, fillLines, canvas);
+        for (int gy = 1; gy < ShotMapRows; gy++)
+            MkPitchLine(left, top + gy * cellH, left + pitchW, top + gy * cellH, fillLines, canvas);
 
         // Heat Map Fill & Labels
-        for (int gy = 0; gy < 5; gy++)
+        for (int gy = 0; gy < ShotMapRows; gy++)
         {
-            for (int gx = 0; gx < 4; gx++)
+            for (int gx = 0; gx < ShotMapCols; gx++)
             {
                 int count = zones[gy, gx];
                 // The total > 0 check avoids division by zero; when total is 0 every cell is empty
