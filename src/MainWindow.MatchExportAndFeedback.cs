@@ -483,9 +483,6 @@ namespace FootballBoardV1
                 spIn.Children.Add(pnBtn);
                 input.Content = spIn;
 
-                // This is set on both the success and failure paths but is not read afterwards.
-                bool sent = false;
-
                 btnSend.Click += async (s2, e2) =>
                 {
                     var msg = tbMsg.Text.Trim();
@@ -515,7 +512,6 @@ namespace FootballBoardV1
                         var content = new System.Net.Http.FormUrlEncodedContent(values);
                         // An error status throws as well, so a rejected report also opens the page.
                         (await http.PostAsync(url, content)).EnsureSuccessStatusCode();
-                        sent = true;
                         input.Close();
                         MessageBox.Show(
                             $"Thank you! Your {(type == "bug" ? "bug report" : "suggestion")} has been sent.",
@@ -525,7 +521,6 @@ namespace FootballBoardV1
                     {
                         // On any send failure, the window closes and the Tag URL is opened in the
                         // default browser. Errors from opening it are swallowed.
-                        sent = true;
                         input.Close();
                         try
                         {

@@ -217,10 +217,10 @@ namespace FootballBoardV1
             var doc = BuildLineupDocument(teamName, opponent, formation, bench, absent);
 
             // Paginate and send to the print dialog
-            var seg = ((System.Windows.Documents.IDocumentPaginatorSource)doc).DocumentPaginator;
+            var paginator = ((System.Windows.Documents.IDocumentPaginatorSource)doc).DocumentPaginator;
             // The paginator breaks pages at this landscape size, and the print ticket below asks
             // the printer for the same A4 landscape so the layout matches the paper.
-            seg.PageSize = new Size(PageWidth, PageHeight);
+            paginator.PageSize = new Size(PageWidth, PageHeight);
 
             var dlg = new System.Windows.Controls.PrintDialog();
             dlg.PrintTicket.PageMediaSize = new System.Printing.PageMediaSize(System.Printing.PageMediaSizeName.ISOA4);
@@ -229,7 +229,7 @@ namespace FootballBoardV1
             {
                 // The job name carries the team and opponent so the print queue entry is
                 // recognisable.
-                dlg.PrintDocument(seg, $"Lineup – {teamName} vs {opponent}");
+                dlg.PrintDocument(paginator, $"Lineup – {teamName} vs {opponent}");
             }
         }
 

@@ -103,9 +103,7 @@ namespace FootballBoardV1
             // The clicked button's Tag names the phase. A missing Tag or an unknown value falls
             // back to "Main". The same tag selects both the bucket and the TrainingPhase, so the
             // two always agree.
-            var btn = sender as Button;
-            string? tag = btn is Button b ? b.Tag?.ToString() : null;
-            tag ??= "Main";
+            string tag = (sender as Button)?.Tag?.ToString() ?? "Main";
 
             // Phase-specific bucket collections
             ObservableCollection<ExerciseViewModel> bucket = GetPhaseExercises(tag);

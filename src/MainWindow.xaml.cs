@@ -138,7 +138,7 @@ namespace FootballBoardV1
             // 6. Init training tab
             InitTrainingTab();
 
-            // 6b. Init remaining tabs and select match tab on startup
+            // 7. Init remaining tabs and select match tab on startup
             Loaded += (s, e) =>
             {
                 InitTestsTab();

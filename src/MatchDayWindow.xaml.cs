@@ -809,7 +809,7 @@ namespace FootballBoardV1
         {
             if (matchPeriod != 1 && matchPeriod != 3) return;
             var btn = (Button)sender;
-            string eventLabel = ((Button)sender).Content?.ToString() ?? "";
+            string eventLabel = btn.Content?.ToString() ?? "";
             // The configured event name set in the constructor is read from Tag; Content is a
             // TextBlock, so Tag supplies the real label.
             string eventType = btn.Tag?.ToString() ?? eventLabel.Trim();
