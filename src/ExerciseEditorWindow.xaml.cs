@@ -121,7 +121,7 @@ namespace FootballBoardV1
         private double      _resizeZoneOrigW, _resizeZoneOrigH;
         // Arrow endpoint resize state
         private DrillArrow? _resizingArrow;
-        private bool        _resizingArrowEnd; // true=start(x1,y1), false=end(x2,y2)
+        private bool        _resizingArrowStart; // true=start(x1,y1), false=end(x2,y2)
         // Curve control-point handle drag state
         private DrillArrow?         _editingArrow;
         /// <summary>
@@ -375,11 +375,11 @@ namespace FootballBoardV1
             }
             if (_resizingArrow != null)
             {
-                // The pressed endpoint jumps to the pointer position, and _resizingArrowEnd
+                // The pressed endpoint jumps to the pointer position, and _resizingArrowStart
                 // selects which coordinate pair is written.
                 double nx = pos.X / cw, ny = pos.Y / ch;
-                if (_resizingArrowEnd) { _resizingArrow.X1 = nx; _resizingArrow.Y1 = ny; }
-                else                   { _resizingArrow.X2 = nx; _resizingArrow.Y2 = ny; }
+                if (_resizingArrowStart) { _resizingArrow.X1 = nx; _resizingArrow.Y1 = ny; }
+                else                     { _resizingArrow.X2 = nx; _resizingArrow.Y2 = ny; }
                 RedrawAll();
                 e.Handled = true;
             }
@@ -920,7 +920,7 @@ namespace FootballBoardV1
                         {
                             if (_activeTool != "Pointer") return;
                             _resizingArrow    = a;
-                            _resizingArrowEnd = isStart;
+                            _resizingArrowStart = isStart;
                             ev.Handled = true;
                         };
                         DrillCanvas.Children.Add(h);
